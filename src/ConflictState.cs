@@ -1,0 +1,4 @@
+    /// <summary>
+    /// Conflict levels in rising order.
+    /// </summary>
+    enum conflictState { lull, low, medium, high, climax };
