@@ -30,36 +30,28 @@ namespace Particle3DSample
         {
             new VertexElement(
                 0,
-                0,
                 VertexElementFormat.Vector3,
-                VertexElementMethod.Default,
                 VertexElementUsage.Position,
                 0
             ),
 
             new VertexElement(
-                0,
                 12,
                 VertexElementFormat.Vector3,
-                VertexElementMethod.Default,
                 VertexElementUsage.Normal,
                 0
             ),
 
             new VertexElement(
-                0,
                 24,
                 VertexElementFormat.Color,
-                VertexElementMethod.Default,
                 VertexElementUsage.Color,
                 0
             ),
 
             new VertexElement(
-                0,
                 28,
                 VertexElementFormat.Single,
-                VertexElementMethod.Default,
                 VertexElementUsage.TextureCoordinate,
                 0
             ),

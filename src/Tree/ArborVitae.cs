@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using Tree.Managers;
 using Tree.List;
@@ -195,8 +194,6 @@ namespace Tree
             Enemies.SetTreeScale(yAmplitudeAdjust);
 
             Vector2 screenText = new Vector2(graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
-
-            graphics.MinimumPixelShaderProfile = ShaderProfile.PS_2_0;
 
             particle_Trail = new BugGuts(this, content, screenText);
             particle_Trail.DrawOrder = 500;
@@ -568,7 +565,7 @@ namespace Tree
                 graphics.GraphicsDevice.Viewport = defaultViewport;
 
                 graphics.GraphicsDevice.Clear(environment.SkyColor);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Vector2 origin,
                 pos;
@@ -579,9 +576,9 @@ namespace Tree
 
                 spriteBatch.End();
 
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-                graphics.GraphicsDevice.RenderState.FillMode = FillMode.Solid;
+                graphics.GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
 
                 #region Draws Tree
                 float elapsed = (float)gameTime.TotalGameTime.TotalSeconds;
@@ -904,7 +901,7 @@ namespace Tree
                 #region Draws Game Over Screen
                 if (gameModeController.GameOver)
                 {
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     pos.X = (float)(halfScreenWidth - gameOver.Width * 0.5 * resolutionScale.X);
                     pos.Y = (float)(halfScreenHeight - gameOver.Height * 0.5 * resolutionScale.Y);
@@ -931,9 +928,9 @@ namespace Tree
                 {
                     graphics.GraphicsDevice.Viewport = M_Map;
 
-                    graphics.GraphicsDevice.RenderState.FillMode = FillMode.Solid;
+                    graphics.GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     // Map height in world units divided by 250. worldMinY is negative and grows
                     // more negative as the tree grows, so the map zooms out with the tree.
@@ -1014,7 +1011,7 @@ namespace Tree
 
                 graphics.GraphicsDevice.Clear(new Color(250,250,250));
 
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 TextWriter.DrawCenteredText("ARBOR", new Vector2(halfScreenWidth, 150*resolutionScale.Y), 1.3f * resolutionScale, new Color(190, 245, 255));
                 TextWriter.DrawCenteredText("VITAE", new Vector2(halfScreenWidth, 250*resolutionScale.Y), 1.3f * resolutionScale, new Color(190, 245, 255));
@@ -1036,7 +1033,7 @@ namespace Tree
 
                     graphics.GraphicsDevice.Clear(new Color(250,250,250));
 
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     Rectangle pos1 = new Rectangle();
                     pos1.Width = screenWidth;
@@ -1048,14 +1045,14 @@ namespace Tree
                     }
 
                     spriteBatch.Draw(menuBackdrop, pos1, Color.White);
-                    spriteBatch.Draw(menuFader, pos1, new Color(0, 0, 0, menuDarkness));
+                    spriteBatch.Draw(menuFader, pos1, new Color(0, 0, 0, (int)menuDarkness));
 
                     spriteBatch.End();
                 }
 
                 if (gameModeController.DrawVictoryScreen)
                 {
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     TextWriter.DrawCenteredText("$$$Victory$$$",
                         new Vector2(halfScreenWidth, halfScreenHeight * 0.5f), 0.6f * resolutionScale, hudColor);
@@ -1080,7 +1077,7 @@ namespace Tree
 
                 if (gameModeController.DrawCredits)
                 {
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     highScoreTable.DisplayCredits();
 
@@ -1098,7 +1095,7 @@ namespace Tree
                 {
                     graphics.GraphicsDevice.Viewport = defaultViewport;
                     
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     TypingManager.DrawKeyboard();
                     spriteBatch.End();
                 }
@@ -1107,7 +1104,7 @@ namespace Tree
                 {
                     graphics.GraphicsDevice.Viewport = defaultViewport;
 
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     mainMenu.DrawMenu(gameTime);
                     spriteBatch.End();
                 }
@@ -1115,7 +1112,7 @@ namespace Tree
                 if (gameModeController.DrawHighScore)
                 {
                     graphics.GraphicsDevice.Viewport = defaultViewport;
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     highScoreTable.DisplayHighScore();
 
@@ -1132,7 +1129,7 @@ namespace Tree
                 {
                     graphics.GraphicsDevice.Viewport = defaultViewport;
 
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     Rectangle pos1 = new Rectangle();
                     pos1.Width = screenWidth;
@@ -1152,7 +1149,7 @@ namespace Tree
                 if (gameModeController.GameDemo)
                 {
                     graphics.GraphicsDevice.Viewport = defaultViewport;
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     Rectangle pos1 = new Rectangle();
                     pos1.Width = screenWidth;

@@ -360,7 +360,7 @@ namespace Tree
                         SpriteEffects.None, 1);
 
                     spriteBatch.Draw(leafReflectionSprite, poolLocation, destination,
-                        new Color(255, 255, 255, (byte)Math.Abs(Math.Cos(poolPhase * 2) * 30f + 100f)), 0, new Vector2(waterPool[i].Image.Width / 2, waterPool[i].Image.Height / 2),
+                        new Color(255, 255, 255, (int)Math.Abs(Math.Cos(poolPhase * 2) * 30f + 100f)), 0, new Vector2(waterPool[i].Image.Width / 2, waterPool[i].Image.Height / 2),
                         List.Environment.LevelBorders.screenScale * waterPool[i].Scale,
                         SpriteEffects.None, 1);
 
@@ -374,7 +374,7 @@ namespace Tree
                         SpriteEffects.None, 1);
 
                     spriteBatch.Draw(leafReflectionSprite, poolLocation, destination,
-                        new Color(255, 255, 255, (byte)Math.Abs(Math.Cos(poolPhase * 2) * 30f + 100f)), 0, new Vector2(waterPool[i].Image.Width / 2, waterPool[i].Image.Height / 2),
+                        new Color(255, 255, 255, (int)Math.Abs(Math.Cos(poolPhase * 2) * 30f + 100f)), 0, new Vector2(waterPool[i].Image.Width / 2, waterPool[i].Image.Height / 2),
                         List.Environment.LevelBorders.screenScale * waterPool[i].Scale,
                         SpriteEffects.None, 1);
 

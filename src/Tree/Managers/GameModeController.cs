@@ -236,13 +236,15 @@ namespace Tree.Managers {
                     // Restores the full-screen viewport so the capture covers the whole back
                     // buffer and not just a split-screen region.
                     graphics.GraphicsDevice.Viewport = defaultViewport;
-                    ResolveTexture2D listTexture2d = new ResolveTexture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height, 1, SurfaceFormat.Bgr32);
+                    Texture2D listTexture2d = new Texture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Bgr32);
 
                     // The texture is requested as Bgr32, so this condition only holds if the
                     // device picked a different format. Otherwise screenShot stays null and the
                     // alternate backdrop is used.
-                    if (listTexture2d.Format == SurfaceFormat.Bgra1010102) {
-                        graphics.GraphicsDevice.ResolveBackBuffer(listTexture2d, 0);
+                    if (listTexture2d.Format == SurfaceFormat.Rgba1010102) {
+                        uint[] data = new uint[listTexture2d.Width * listTexture2d.Height];
+                        graphics.GraphicsDevice.GetBackBufferData(data);
+                        listTexture2d.SetData(data);
                         screenShot = listTexture2d;
                     } else
                         screenShot = null;

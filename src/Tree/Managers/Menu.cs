@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Tree.Events;
 using Tree.List;
 using Tree.List.Environment;
 namespace Tree.Managers {

@@ -21,6 +21,17 @@ namespace Tree.Managers {
         /// </summary>
         private List<PlayerController> activeControllers = new List<PlayerController>();
 
+        /// <summary>
+        /// The controllerItem slots that PlayerController's constructor assigns. The buffered
+        /// right trigger has no slot of its own and reads the right trigger's.
+        /// </summary>
+        public enum defController {
+            startButton, backButton, rightStickX, rightStickY, leftStickX, leftStickY,
+            rightTrigger, leftTrigger, leftShoulder, rightShoulder, leftThumbstickPress,
+            rightThumbstickPress, aButton, bButton, xButton, yButton, dPadUp, dPadDown,
+            dPadLeft, dPadRight, rightTriggerBuffered = rightTrigger
+        }
+
         public PlayerControllerAbstracter() {
             for (int i = 0; i<allControllers.Length; i++) {
                 allControllers[i] = new PlayerController((PlayerIndex)i);

@@ -7,7 +7,6 @@ using Tree.List.Nymph;
 using System;
 using System.Collections.Generic;
 using Tree.List;
-using Tree.List.DestructibleMesh;
 using Tree.List.Environment;
 using Tree.List.Tree;
 

@@ -32,6 +32,11 @@ namespace Tree.List.Enemy
         protected static double enemiesKilled = 0;
         protected int l;
         protected static int screenHeight, screenWidth;
+        internal enum stateMachine { Wander, MoveTo, Attack, Flee, Kill };
+        internal enum enemyTypes { WoodPecker = EnemyClass.woodpecker, SapSucker = EnemyClass.sapsucker, Polution = EnemyClass.pollution };
+        protected const byte STATE_WANDER = (byte)stateMachine.Wander, STATE_MOVETO = (byte)stateMachine.MoveTo,
+            STATE_ATTACK = (byte)stateMachine.Attack, STATE_FLEE = (byte)stateMachine.Flee,
+            STATE_DEAD = (byte)stateMachine.Kill, STATE_FALL = 5, STATE_HOLD = 6;
         public EnemyNode() ///<summary>Creates a new Enemy object</summary>
         {
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Tree.List.Environment;
-using Tree.List.Pixie;
 using StateSwitching.StateGraphs;
 
 namespace Tree.List.Nymph {
