@@ -1516,6 +1516,7 @@ namespace Tree
                     if (gameModeController.GamePaused && playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
                         gameModeController.ChangeMode(2);
+                        controllerHistories[0] = 1;
                     }
                     #endregion
                     #region Game Demo
@@ -1523,6 +1524,7 @@ namespace Tree
                     {
                         if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                         {
+                            controllerHistories[0] = 1;
                             try
                             {
                                 // ShowMarketplace throws when no profile that can buy is signed
@@ -1548,6 +1550,7 @@ namespace Tree
                         }
                         if (playerController.ControllerItem((int)playerController.bButton) == 1 && controllerHistories[0] < 0.1)
                         {
+                            controllerHistories[1] = 1;
                             if (gameModeController.Exiting)
                             {
                                 Exit();

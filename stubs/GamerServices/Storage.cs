@@ -13,7 +13,8 @@ namespace Microsoft.Xna.Framework.Storage
         public StorageContainer OpenContainer(string titleName)
         {
             return new StorageContainer(Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), titleName));
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                Environment.SpecialFolderOption.Create), titleName));
         }
     }
 

@@ -306,8 +306,8 @@ namespace Tree.Managers
                             timeAccumulator = 0;
                             personTalking = 0;
                             // One pass in ten, or any pass with a pending plant command, lets a
-                            // leaf speak instead of a swarm member.
-                            if (random.Next(10) == 0 || treeOverride)
+                            // leaf speak instead of a swarm member, while the tree has leaves.
+                            if ((random.Next(10) == 0 || treeOverride) && leafList.Count > 0)
                             {
                                 personTalking = 1;
                                 treeOverride = false;
@@ -335,9 +335,8 @@ namespace Tree.Managers
                                 case 1:
                                     this.listCount = leafList.Count;
                                     bubbleIndex = sayingsAllowedList[5][random.Next(sayingsAllowedList[5].Length)];
-                                    // An empty leafList makes Next(0) return 0 and the following
-                                    // index throw, so a leaf may only be chosen while the tree has
-                                    // leaves.
+                                    // leafList is not empty here (checked above), so the index
+                                    // is valid.
                                     nymphSpeaking = random.Next(leafList.Count);
                                     location = leafList[nymphSpeaking].getLocation() * treeScaleFactor;
                                     // Leaf positions are scaled into world units and have Y
