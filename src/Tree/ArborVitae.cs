@@ -276,8 +276,8 @@ namespace Tree
             nymphOrderIcon[2] = content.Load<Texture2D>("Content\\Picture\\gameSprites\\nymphOutlineYellowMode");
             nymphOrderIcon[3] = content.Load<Texture2D>("Content\\Picture\\gameSprites\\nymphOutlineBlueMode");
 
-            // This is integer division before the cast: 1280/720 gives 1, not 1.78.
-            float graphicSize = screenWidth / screenHeight;
+            // Width over height, e.g. 1280/720 gives 1.78.
+            float graphicSize = (float)screenWidth / screenHeight;
 
             environment.Initialize(spriteBatch, content, graphicSize);
             TypingManager.Initialize(spriteBatch, content, graphicSize);
@@ -1884,7 +1884,7 @@ namespace Tree
             if (ex != null)
             {
                 data += "--------- Inner Exception Data ---------\n";
-                data += WriteExceptionInfo(ex.InnerException);
+                data += WriteExceptionInfo(ex);
                 ex = ex.InnerException;
             }
 

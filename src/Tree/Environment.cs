@@ -142,12 +142,11 @@ namespace Tree
                     dirtRowLength += dirtImage[dirtOrder[i]].Width;
 
                 }
-                // These subtract the widths at positions 3 and 5 and add two waterhole widths,
-                // while positions 5, 6 and 7 are overwritten below. The total then equals the row
-                // as drawn only when those widths happen to match.
-                dirtRowLength -= dirtImage[dirtOrder[3]].Width;
-                dirtRowLength -= dirtImage[dirtOrder[5]].Width;
-                dirtRowLength += dirtImage[0].Width * 2;
+                // Positions 5, 6 and 7 are overwritten below, so their widths are swapped for those
+                // of the two waterhole pieces and slot 8.
+                dirtRowLength -= dirtImage[dirtOrder[5]].Width + dirtImage[dirtOrder[6]].Width;
+                dirtRowLength -= dirtImage[dirtOrder[7]].Width;
+                dirtRowLength += dirtImage[0].Width + dirtImage[8].Width + dirtImage[1].Width;
 
                 // The three hand-placed pieces sit at positions 5, 6 and 7 of the 13, one piece
                 // off the exact centre (6 pieces before, 5 after).

@@ -54,7 +54,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static StorageDevice EndShowStorageDeviceSelector(IAsyncResult result)
         {
-            return new StorageDevice();
+            return (StorageDevice)((CompletedResult)result).Value;
         }
 
         static IAsyncResult Complete(AsyncCallback callback, object state, object value)

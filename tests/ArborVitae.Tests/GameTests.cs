@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using StateSwitching.StateGraphs;
 using Tree.List.Enemy;
 using Tree.List.Environment;
 using Tree.List.Nymph;
@@ -66,6 +67,21 @@ namespace ArborVitae.Tests
             return pixels[(int)screen.Y * 1280 + (int)screen.X];
         }
 
+        /// <summary>Checks that a menu item drawn on row y ends at x, against the backdrop at x = 10.</summary>
+        static void AssertItemEndsAt(Color[] pixels, float x, float y)
+        {
+            Color backdrop = At(pixels, new Vector2(10, y));
+            Assert.NotEqual(backdrop, At(pixels, new Vector2(x - 3, y)));
+            Assert.Equal(backdrop, At(pixels, new Vector2(x + 3, y)));
+        }
+
+        /// <summary>The mode and state a baby's personality is in, as "mode/state".</summary>
+        static string StateOf(Baby baby)
+        {
+            FSMNode mode = (FSMNode)GameFixture.Read(GameFixture.Read(baby, "FSMpersonality"), "currentState");
+            return mode.StateName + "/" + ((FSMNode)GameFixture.Read(GameFixture.Read(mode, "structure"), "currentState")).StateName;
+        }
+
         [Fact]
         public void Job01_StartsOnTheTitleWithThemeAndAOpensTheMenu()
         {
@@ -84,6 +100,9 @@ namespace ArborVitae.Tests
         public void Job02_MenuWrapsSkipsReturnAndStartsLevelOne()
         {
             f.ToMenu();
+            // HIGH SCORES, second on screen, is scaled to the screen once and centred.
+            float width = f.Get(() => ((Texture2D[])GameFixture.Read(f.MainMenu, "menuImages"))[2].Width) * 0.4f;
+            AssertItemEndsAt(Render(), (400 + width / 2) * LevelBorders.resolutionScale.X, 210 * LevelBorders.resolutionScale.Y);
             f.Press("dpdown");
             Assert.Equal(2, f.Get(() => f.MainMenu.MenuResult));
             f.Press("dpup");
@@ -152,6 +171,28 @@ namespace ArborVitae.Tests
             Assert.True(f.Get(() => Nymphs[1].CarryingWater));
             Assert.True(f.WaitFor(() => { f.SetField("modeCharge", 100f); return !Nymphs[1].CarryingWater; }, 1500));
             Assert.True(f.Get(() => (int)GameFixture.Read(Tree.ArborVitae.waterParticles, "count")) > 0);
+
+            // In multi mode a baby under command mirrors the player on every frame.
+            Baby led = f.Get(() => (Baby)Nymphs[1]);
+            f.Run(() =>
+            {
+                while (Nymphs.Count < 12) Nymphs.Add(new Baby(Nymphs[0].Location()));
+                Nymphs[0].ToggleMultiMode();
+            });
+            f.WaitFor(() => { f.SetField("modeCharge", 100f); return false; }, 5);
+            Assert.Equal("Attack Meta/Multi Mode", f.Get(() => StateOf(led)));
+            Assert.Equal((byte)1, f.Get(() => (byte)GameFixture.Read(led, "decisionCounterSet")));
+
+            // A dragon link that reaches its target keeps a finite speed.
+            f.Run(() => Nymphs[0].ToggleDragonMode());
+            Assert.True(f.WaitFor(() => { f.SetField("modeCharge", 100f); return StateOf(led) == "Daisy Chain Meta/Dragon Mode"; }, 60));
+            f.Run(() =>
+            {
+                GameFixture.Write(led, "target", new Vector3(led.Location(), 0));
+                GameFixture.Write(led, "decisionCounter", (byte)10);
+            });
+            f.Frames(1);
+            Assert.True(f.Get(() => float.IsFinite(led.Location().X) && float.IsFinite(led.Location().Y)));
         }
 
         [Fact]
@@ -162,7 +203,32 @@ namespace ArborVitae.Tests
             f.Frames(1);
             SapSuckers swarm = f.Get(() => Enemies.enemyList.Find(e => e is SapSuckers) as SapSuckers);
             Assert.NotNull(swarm);
-            Assert.Contains(f.Get(() => Enemies.enemyList), e => e is Polution);
+            Polution cloud = f.Get(() => Enemies.enemyList.Find(e => e is Polution) as Polution);
+            Assert.NotNull(cloud);
+
+            // A target straight above is aimed at straight up.
+            SapSuckers lone = new SapSuckers(100, 0, -1, null);
+            lone.NextTarget(new Vector2(100, 500));
+            Assert.Equal(MathHelper.PiOver2, (float)GameFixture.Read(lone, "angle"), 3);
+
+            // Leaving the attack on its eighth wing frame starts the flying wings over.
+            System.Reflection.MethodInfo changeState = typeof(SapSuckers).GetMethod("ChangeState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            changeState.Invoke(lone, new object[] { (byte)2 });
+            GameFixture.Write(lone, "wingAnimationCounter", 7f);
+            changeState.Invoke(lone, new object[] { (byte)0 });
+            Assert.True((float)GameFixture.Read(lone, "wingAnimationCounter") < ((byte[])GameFixture.Read(lone, "wingImageSequence")).Length);
+
+            // A cloud heading for a leaf when the last one dies takes aim again once one grows.
+            f.Run(() =>
+            {
+                List<LeafNode> none = new List<LeafNode>();
+                cloud.leafList = none;
+                GameFixture.Write(cloud, "state", (byte)1);
+                cloud.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+                none.Add(Leaves[0]);
+                cloud.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+                cloud.leafList = Leaves;
+            });
 
             // A shot at a beetle kills it and counts on the HUD's ENEMIES.
             int health = swarm.Health;
@@ -274,6 +340,12 @@ namespace ArborVitae.Tests
             Assert.NotEqual(radar, f.Get(() => f.Controller.RadarOn));
             f.Press("leftshoulder");
             Assert.Equal(radar, f.Get(() => f.Controller.RadarOn));
+
+            // On the keyboard, letting go of Shift lets go of the shoulder.
+            PlayerController keyboard = new PlayerController(PlayerIndex.Four);
+            keyboard.controllerItem[keyboard.leftShoulder] = 1;
+            f.Run(() => keyboard.ReadController(new GameTime()));
+            Assert.Equal(0, keyboard.controllerItem[keyboard.leftShoulder]);
         }
 
         [Fact]
@@ -312,6 +384,9 @@ namespace ArborVitae.Tests
             f.Run(() => f.MainMenu.SetMenuOption(4));
             f.Press("a");
             f.Run(() => f.MainMenu.OptionsMenu.SetMenuOption(0));
+            // Items are scaled to the screen once, as their level bars are.
+            float width = f.Get(() => ((Texture2D[])GameFixture.Read(f.MainMenu.OptionsMenu, "menuImages"))[1].Width) * 0.4f;
+            AssertItemEndsAt(Render(), (100 + width) * LevelBorders.resolutionScale.X, 210 * LevelBorders.resolutionScale.Y);
             f.Press("dpright");
             Assert.Equal(55, f.Get(() => f.MainMenu.OptionsMenu.GetMenuValue(0)));
             Assert.Equal(0.55f, f.Get(() => Sound.MusicVolume), 3);

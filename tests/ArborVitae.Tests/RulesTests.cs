@@ -52,6 +52,16 @@ namespace ArborVitae.Tests
             Assert.Same(deliver, machine.CurrentState);
             machine.TransitionDecrement();
             Assert.Same(deliver, machine.CurrentState);
+
+            // A random pick among given names takes one of them; a state with no links stays.
+            machine.TransitionRandom(new[] { "Fetch Water" });
+            Assert.Same(fetch, machine.CurrentState);
+            FSMStructure<int> single = new FSMStructure<int>();
+            Node lone = new Node();
+            single.AddState(lone, "Lone");
+            single.TransitionIncrement();
+            single.TransitionToLast();
+            Assert.Same(lone, single.CurrentState);
         }
 
         [Fact]
@@ -116,6 +126,16 @@ namespace ArborVitae.Tests
             Assert.Equal(score, (double[])GameFixture.Read(loaded, "score"));
             Assert.Equal("TIE", ((string[])GameFixture.Read(loaded, "name"))[3]);
             Assert.Equal(new[] { 35, 60, 100 }, new[] { next.OptionsMenu.GetMenuValue(0), next.OptionsMenu.GetMenuValue(1), next.OptionsMenu.GetMenuValue(2) });
+
+            // Saving before any load picks the device first, and a save that does not read gives
+            // the defaults.
+            File.Delete(GameFixture.SaveFile);
+            HighScoreTable first = new HighScoreTable(new Menu());
+            first.SaveOptions();
+            Assert.True(File.Exists(GameFixture.SaveFile));
+            File.WriteAllText(GameFixture.SaveFile, "<SaveGame><highScores>");
+            Assert.Equal(10000, ((double[])GameFixture.Read(NewTable(new Menu()), "score"))[0]);
+            File.Delete(GameFixture.SaveFile);
         }
 
         static void Key(byte key)
@@ -187,6 +207,16 @@ namespace ArborVitae.Tests
             for (int i = 0; i < 50; i++) tree.Update(1);
             Assert.True(leaves.Count > seeded);
             Assert.All(leaves, leaf => Assert.NotNull(leaf));
+
+            // New growth comes from branches only; a leaf has no children.
+            Stack<Tree.List.Node> nodes = new Stack<Tree.List.Node>(new[] { tree.root });
+            while (nodes.Count > 0)
+            {
+                Tree.List.Node node = nodes.Pop();
+                if (node.obj is LeafNode) Assert.True(node.lLink == null && node.rLink == null);
+                if (node.lLink != null) nodes.Push(node.lLink);
+                if (node.rLink != null) nodes.Push(node.rLink);
+            }
         }
     }
 }

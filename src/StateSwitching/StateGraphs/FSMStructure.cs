@@ -149,9 +149,9 @@ namespace StateSwitching.StateGraphs
 
         public void TransitionIncrement()
         {
-            // Always moves to the first link. A state with no links throws here, before
-            // StackPushTransition can check the count.
-            StackPushTransition(currentState.StateTransitions[0]); //just move forward by one simply from the list!!A little arbitrary though!
+            // Always moves to the first link. A state with no links stays where it is.
+            if (currentState.StateTransitions.Count > 0)
+                StackPushTransition(currentState.StateTransitions[0]); //just move forward by one simply from the list!!A little arbitrary though!
         }
 
         public void TransitionDecrement()
@@ -174,7 +174,8 @@ namespace StateSwitching.StateGraphs
 
         public void TransitionToLast()
         {
-            StackPushTransition(currentState.StateTransitions[currentState.StateTransitions.Count - 1]);
+            if (currentState.StateTransitions.Count > 0)
+                StackPushTransition(currentState.StateTransitions[currentState.StateTransitions.Count - 1]);
         }
 
         private void StackPushTransition(FSMNode newState)
@@ -210,8 +211,10 @@ namespace StateSwitching.StateGraphs
             {
                 if(useStack)
                 {
-                    // Unlike StackPushTransition, this push is never trimmed to maxStackSize.
+                    // Trimmed to maxStackSize, as in StackPushTransition.
                     previousStates.Push(currentState);
+                    if (previousStates.Count > maxStackSize)
+                        ClearStack(maxStackSize);
                 }
                 else
                 {
@@ -230,16 +233,17 @@ namespace StateSwitching.StateGraphs
                 if (useStack)
                 {
                     previousStates.Push(currentState);
+                    if (previousStates.Count > maxStackSize)
+                        ClearStack(maxStackSize);
                 }
                 else
                 {
                     previousState = currentState;
                 }
-                // The index comes from the length of the states array but is used on the current
-                // state's links, so states must be no longer than that list. If the lookup fails,
-                // currentState becomes null.
+                // Picks one of the given names and looks it up among the current state's links.
+                // If the name is not a link, currentState becomes null.
                 int temp = random.Next(states.Length);
-                currentState = FindFunction((currentState.StateTransitions[temp].StateName));
+                currentState = FindFunction(states[temp]);
             }
         }
 

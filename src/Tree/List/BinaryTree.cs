@@ -173,11 +173,11 @@ namespace Tree.List
 
                 case 0: 
                     {
-                        if ((newGrowth > 0) && (tempNode.lLink != null) && (tempNode.obj.getID() != 2))
+                        if ((newGrowth > 0) && (tempNode.lLink != null) && (tempNode.lLink.obj.getID() != 2))
                         {
                             Insert(tempNode.lLink);
                         }
-                        if ((newGrowth > 0) && (tempNode.rLink != null) && (tempNode.obj.getID() != 2))
+                        if ((newGrowth > 0) && (tempNode.rLink != null) && (tempNode.rLink.obj.getID() != 2))
                         {
                             Insert(tempNode.rLink);
                         }
@@ -185,11 +185,11 @@ namespace Tree.List
                     }
                 case 1: 
                     {
-                        if ((newGrowth > 0) && (tempNode.rLink != null) && (tempNode.obj.getID() != 2))
+                        if ((newGrowth > 0) && (tempNode.rLink != null) && (tempNode.rLink.obj.getID() != 2))
                         {
                             Insert(tempNode.rLink);
                         }
-                        if ((newGrowth > 0) && (tempNode.lLink != null) && (tempNode.obj.getID() != 2))
+                        if ((newGrowth > 0) && (tempNode.lLink != null) && (tempNode.lLink.obj.getID() != 2))
                         {
                             Insert(tempNode.lLink);
                         }
@@ -300,11 +300,11 @@ namespace Tree.List
                     {
                         if ((tempNode.lLink != null) && (tempNode.lLink.obj.getID() != 2)&&(newGrowth>0))
                         {
-                            EvilInsertL(tempNode);
+                            EvilInsertL(tempNode.lLink);
                         }
                         else if ((tempNode.rLink != null) && (tempNode.rLink.obj.getID() != 2) && (newGrowth > 0))
                         {
-                            EvilInsertR(tempNode);
+                            EvilInsertR(tempNode.rLink);
                         }
                         break;
                     }
@@ -312,11 +312,11 @@ namespace Tree.List
                     {
                         if ((tempNode.rLink != null) && (tempNode.rLink.obj.getID() != 2) && (newGrowth > 0))
                         {
-                            EvilInsertR(tempNode);
+                            EvilInsertR(tempNode.rLink);
                         }
                         else if ((tempNode.lLink != null) && ( tempNode.lLink.obj.getID() != 2) && (newGrowth > 0))
                         {
-                            EvilInsertL(tempNode);
+                            EvilInsertL(tempNode.lLink);
                         }
                         break;
                     }

@@ -236,6 +236,7 @@ namespace Tree.Managers {
                     // Restores the full-screen viewport so the capture covers the whole back
                     // buffer and not just a split-screen region.
                     graphics.GraphicsDevice.Viewport = defaultViewport;
+                    if (screenShot != null) screenShot.Dispose();
                     Texture2D listTexture2d = new Texture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Bgr32);
 
                     // The texture is requested as Bgr32, so this condition only holds if the
@@ -246,8 +247,10 @@ namespace Tree.Managers {
                         graphics.GraphicsDevice.GetBackBufferData(data);
                         listTexture2d.SetData(data);
                         screenShot = listTexture2d;
-                    } else
+                    } else {
+                        listTexture2d.Dispose();
                         screenShot = null;
+                    }
 
                 } catch {
                     screenShot = null;

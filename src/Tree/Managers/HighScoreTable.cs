@@ -237,7 +237,12 @@ namespace Tree.Managers
             }
             catch (IOException)
             {
-                // Only IOException falls back to the default table; other exceptions propagate.
+                // Only IOException and an unreadable file fall back to the default table; other
+                // exceptions propagate.
+                InitializeHighScoreTable();
+            }
+            catch (InvalidOperationException)
+            {
                 InitializeHighScoreTable();
             }
         }
@@ -268,11 +273,11 @@ namespace Tree.Managers
 
         private void Save(IAsyncResult result)
         {
-            // Uses the stored selector result, not the callback argument; both refer to the same
-            // operation here.
+            // Uses the callback argument, as the stored result is not yet set while the selector
+            // reports back.
             if (memoryGuideIsVisible)
             {
-                storageDevice = Guide.EndShowStorageDeviceSelector(synchResult);
+                storageDevice = Guide.EndShowStorageDeviceSelector(result);
                 memoryGuideIsVisible = false;
             }
 
@@ -313,12 +318,17 @@ namespace Tree.Managers
                 // Open new save game file
                 FileStream stream = File.Open(filename, FileMode.Create);
                 XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
-                serializer.Serialize(stream, data);
-                stream.Close();
+                try
+                {
+                    serializer.Serialize(stream, data);
+                }
+                finally
+                {
+                    stream.Close();
 
-
-                // Dispose the container, to commit changes.
-                container.Dispose();
+                    // Dispose the container, to commit changes.
+                    container.Dispose();
+                }
             }
         }
 
@@ -357,8 +367,20 @@ namespace Tree.Managers
                     SaveGame data;
                     FileStream stream = File.Open(filename, FileMode.Open, FileAccess.Read);
                     XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
-                    data = (SaveGame)serializer.Deserialize(stream);
-                    stream.Close();
+                    try
+                    {
+                        data = (SaveGame)serializer.Deserialize(stream);
+                    }
+                    catch
+                    {
+                        // A file that does not read releases the container before the error goes on.
+                        container.Dispose();
+                        throw;
+                    }
+                    finally
+                    {
+                        stream.Close();
+                    }
 
                     // Assumes the file holds at least ten entries; a shorter array throws here.
                     for (int i = 0; i < numberOfScores; i++)

@@ -210,11 +210,11 @@ namespace Tree.Managers {
 					Vector2 scale;
 					if (i == itemSelected) {
 						color = selectedColor;
-						scale.X = (float)((Math.Sin(selectedBounce) * 0.10f)+ menuScale.X) * LevelBorders.resolutionScale.X;
-						scale.Y = (float)((Math.Sin(selectedBounce) * 0.10f)+ menuScale.Y) * LevelBorders.resolutionScale.Y;
+						scale.X = (float)((Math.Sin(selectedBounce) * 0.10f)+ menuScale.X);
+						scale.Y = (float)((Math.Sin(selectedBounce) * 0.10f)+ menuScale.Y);
 					} else {
 						color = regularColor;
-						scale = menuScale * LevelBorders.resolutionScale;
+						scale = menuScale;
 					}
 					if (i != 1 || toggleReturnOption) {
 						destinationRectangle.X = (int)((this.menuLocation.X - (float) this.menuImages[i].Width * scale.X / 2f)* LevelBorders.resolutionScale.X);

@@ -392,18 +392,16 @@ namespace Tree.Managers
                     drawColor = selectedColor;
                     // The selected item's scale swings 0.04 above and below its base scale, e.g.
                     // 0.36 to 0.44 at a base of 0.4.
-                    menuScaleAdjust.X = (float)((Math.Sin(selectedBounce) *
-                        0.040f + menuScale.X) *
-                        LevelBorders.resolutionScale.X);
-                    menuScaleAdjust.Y = (float)((Math.Sin(selectedBounce) *
-                        0.040f + menuScale.Y) *
-                        LevelBorders.resolutionScale.Y);
+                    menuScaleAdjust.X = (float)(Math.Sin(selectedBounce) *
+                        0.040f + menuScale.X);
+                    menuScaleAdjust.Y = (float)(Math.Sin(selectedBounce) *
+                        0.040f + menuScale.Y);
                 }
                 else
                 {
                     drawColor = regularColor;
                     ///<reference annotation="#06_302">
-                    menuScaleAdjust = menuScale * LevelBorders.resolutionScale;
+                    menuScaleAdjust = menuScale;
                 }
                 // Positions are given at the base resolution and multiplied by resolutionScale to
                 // fit the current screen.

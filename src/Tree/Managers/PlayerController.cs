@@ -346,12 +346,15 @@ namespace Tree.Managers
 
                 KeyboardState keyState = Keyboard.GetState();
 
-                // Shift sets the left shoulder, but nothing on the keyboard path clears it, so it
-                // stays at 1 after the key is released.
+                // Shift holds the left shoulder down.
                 if(keyState.IsKeyDown(Keys.LeftShift)
                    || keyState.IsKeyDown(Keys.RightShift))
                 {
                     controllerItem[leftShoulder] = (byte)1;
+                }
+                else
+                {
+                    controllerItem[leftShoulder] = 0;
                 }
                 // Up takes priority over down and left over right; with neither held the axis
                 // returns to 0.

@@ -251,9 +251,7 @@ namespace Tree.Managers
             // A quantity of zero or less stops timing, choosing and placing altogether.
             if (quantity > 0)
             {
-                // Only the Milliseconds part is added, which is the whole frame time as long as a
-                // frame lasts under one second.
-                timeAccumulator += gameTime.ElapsedGameTime.Milliseconds;
+                timeAccumulator += gameTime.ElapsedGameTime.TotalMilliseconds;
                 // The wait shrinks as quantity grows: 50 gives 15000 - 2500 = 12500 ms, and 300 or
                 // more makes it zero or negative, so a bubble is due on every pass once the
                 // one-second gap below has passed.
@@ -274,6 +272,7 @@ namespace Tree.Managers
                             bubbleExists = true;
                             timeAccumulator = 0;
                             personTalking = 0;
+                            listCount = nymphList.Count;
                             nymphMode = nymphList[0].FlockMode;
                             bubbleIndex = sayingsAllowedList[7][random.Next(sayingsAllowedList[7].Length)];
                             if (nymphList.Count == 1)
@@ -372,8 +371,9 @@ namespace Tree.Managers
                             }
                             break;
                         case 1:
-                            // With no leaves left, location keeps its value from the previous
-                            // pass.
+                            // With no leaves left, listCount is zero and location keeps its
+                            // screen place from the previous pass.
+                            this.listCount = leafList.Count;
                             if (leafList.Count > 0)
                             {
                                 if (nymphSpeaking >= leafList.Count)

@@ -204,6 +204,7 @@ namespace Tree.Managers
                 }
 
                 typedString += addString;
+                addString = null;
 
 
                 if (typedString != null)

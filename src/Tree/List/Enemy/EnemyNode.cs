@@ -63,7 +63,7 @@ namespace Tree.List.Enemy
             // A zero x difference would divide by zero in Atan's argument; the target x is nudged
             // instead.
             if (xTarget - loc.X == 0)
-                xTarget = -loc.X + 0.0000000001f;
+                xTarget = loc.X + 0.0000000001f;
             angle = (float)Math.Atan((yTarget - loc.Y) / (xTarget - loc.X));
             if (xTarget - loc.X < 0)
                 angle += 3.14159f;

@@ -241,8 +241,8 @@ namespace Tree.List.Enemy
         {
             MoveSprites();
             // Leaves may have died since targeting, so the index is pulled back inside the shrunk
-            // list; with no leaves it becomes -1 and the guard below skips.
-            if (targetNode >= leafList.Count)
+            // list; with no leaves it becomes -1 and the guard below skips, until leaves return.
+            if (targetNode >= leafList.Count || targetNode < 0)
             {
                 targetNode = leafList.Count - 1;
             }
@@ -255,9 +255,8 @@ namespace Tree.List.Enemy
                 //for the point on y line
                 if (target.X - loc.X == 0)
                 {
-                    // Avoids a zero divisor in Atan; the offset lands near -loc.X instead of
-                    // loc.X, so the aim in that case differs from the leaf.
-                    target.X = -loc.X + (float)(1 * Math.Pow(10, -10));
+                    // Avoids a zero divisor in Atan by nudging the target beside loc.X.
+                    target.X = loc.X + (float)(1 * Math.Pow(10, -10));
                 }
                 // Atan only gives -pi/2..pi/2, so the left half plane is reached by adding pi
                 // below.
@@ -305,7 +304,7 @@ namespace Tree.List.Enemy
                         //for the point on y line
                         if (target.X - loc.X == 0)
                         {
-                            target.X = -loc.X + (float)(1 * Math.Pow(10, -10));
+                            target.X = loc.X + (float)(1 * Math.Pow(10, -10));
                         }
                         angle = (float)Math.Atan((target.Y - loc.Y) / (target.X - loc.X));
                         //get half of the unit circle

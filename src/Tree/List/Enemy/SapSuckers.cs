@@ -150,11 +150,11 @@ namespace Tree.List.Enemy
                     break;
             }
             // Resets counters that would index past the newly chosen, possibly shorter, sequence.
-            if (this.wingAnimationCounter > wingImageSequence.Length)
+            if (this.wingAnimationCounter >= wingImageSequence.Length)
             {
                 this.wingAnimationCounter = 0;
             }
-            if (this.bodyAnimationCounter > bodyImageSequence.Length)
+            if (this.bodyAnimationCounter >= bodyImageSequence.Length)
             {
                 this.bodyAnimationCounter = 0;
             }
@@ -423,7 +423,7 @@ namespace Tree.List.Enemy
 
                     if ((tempLoc.X - this.loc.X) == 0)
                     {
-                        tempLoc.X = -this.loc.X + 0.0000000001f;
+                        tempLoc.X = this.loc.X + 0.0000000001f;
                     }
 
 

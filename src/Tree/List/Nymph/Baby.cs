@@ -211,7 +211,10 @@ namespace Tree.List.Nymph {
                 FindCommandFlockSize();
                 if(NymphNode.nymphList.IndexOf(this) < commandFlockSize) {
                     StateTransition("Multi Mode");
-                    ((FSMStructNode<State>)(FSMpersonality.CurrentState)).structure.TransitionIncrement();
+                    if(FSMpersonality.CurrentState.StateName != "Attack Meta") {
+                        FSMpersonality.TransitionTo("Attack Meta");
+                        ((FSMStructNode<State>)(FSMpersonality.CurrentState)).structure.TransitionIncrement();
+                    }
                 }
                 else {
                     FSMpersonality.TransitionTo("Water Meta");
@@ -256,14 +259,14 @@ namespace Tree.List.Nymph {
             // The flock size is recomputed on every transition because several cases below gate on
             // the list index against it, and the list can change size between calls.
             FindCommandFlockSize();
-            // Every transition first restores the normal decision period of 20 frames. Only
-            // "Dragon Mode" (10) and "Multi Mode" (1) override it below.
-            decisionCounterSet = deciscionCounterNorm;
 
             // The string is compared against the current sub-state of the current meta state only.
             // Requesting a sub-state that the active meta graph does not contain reaches
             // TransitionTo on that graph anyway.
             if (transitionState != (((FSMStructNode<State>)(FSMpersonality.CurrentState)).structure.CurrentState.StateName)) {
+                // Every transition first restores the normal decision period of 20 frames. Only
+                // "Dragon Mode" (10) and "Multi Mode" (1) override it below.
+                decisionCounterSet = deciscionCounterNorm;
                 switch(transitionState) {
                     case "Attack Formation":
                             ((FSMStructNode<State>)(FSMpersonality.CurrentState)).structure.TransitionTo(transitionState);
@@ -557,10 +560,10 @@ namespace Tree.List.Nymph {
                 // enemy offset. The branch before it avoids dividing by zero.
                 flockAngle = (float)((avgX * xDist - avgY * yDist) / distance);
             }
-            if (flockAngle > 1) {
+            if (flockAngle > 0) {
                 angle += 0.0005f * distance + 0.01f;
             }
-            else if (flockAngle < 1) {
+            else if (flockAngle < 0) {
                 angle -= 0.0005f * distance - 0.01f;
             }
             if(targetIndex < NymphNode.enemyList.Count && NymphNode.enemyList[targetIndex] != null) {
@@ -601,9 +604,9 @@ namespace Tree.List.Nymph {
             avgX = xDist;
             avgY = yDist;
             SetHeadingNormal();
-            // Speed stays just above 1. The extra term shrinks with distance, and if the offsets
-            // are both zero the division gives infinity.
-            speed = 1.0f + (float)(0.05f/Math.Sqrt(xDist*xDist + yDist*yDist));
+            // Speed stays just above 1. The extra term shrinks with distance; offsets of zero count
+            // as one unit, giving at most 1.05.
+            speed = 1.0f + (float)(0.05f/Math.Max(1, Math.Sqrt(xDist*xDist + yDist*yDist)));
             // Targets pass through tempTarget, so this link steers toward where the one ahead was
             // aiming one decision earlier, which gives the chain its trailing shape.
             target = tempTarget;
@@ -787,7 +790,7 @@ namespace Tree.List.Nymph {
                                         ) 
                         < temp 
                         && 
-                        (int)NymphNode.leafList[i].State != 0) {
+                        (int)NymphNode.leafList[i].State != 0 && carryingWater) {
                         NymphNode.leafList[i].setWater(waterAmount);
                         DropWater();
                     }
@@ -806,7 +809,7 @@ namespace Tree.List.Nymph {
                 angle = (float)Math.Atan(avgY / avgX);
             }
             else if (avgX == 0) {
-                angle = (float)Math.Atan(999999999);
+                angle = (float)Math.Atan(-avgY * 999999999);
             }
             else {
                 angle = (float)Math.Atan(avgY / avgX) + (float)Math.PI;

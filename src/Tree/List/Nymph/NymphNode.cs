@@ -376,17 +376,17 @@ namespace Tree.List.Nymph{
       }
 
       /// <summary>
-      /// Find the location of the leaf node farthest from the sprite
+      /// Find the location of the leaf node nearest to the sprite
       /// </summary>
       protected Vector2 FindNearestNode()
       {
          float d;
-         float closest = 0;
+         float closest = 10000000000;
          Vector2 toReturn = new Vector2();
          foreach (LeafNode node in leafList)
          {
             d = Vector2.Distance(node.getLocation(), loc);
-            if (d > closest)
+            if (d < closest)
             {
                closest = d;
                toReturn = node.getLocation();
