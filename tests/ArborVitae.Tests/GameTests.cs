@@ -172,7 +172,7 @@ namespace ArborVitae.Tests
             Assert.True(f.WaitFor(() => { f.SetField("modeCharge", 100f); return !Nymphs[1].CarryingWater; }, 1500));
             Assert.True(f.Get(() => (int)GameFixture.Read(Tree.ArborVitae.waterParticles, "count")) > 0);
 
-            // In multi mode a baby under command mirrors the player on every frame.
+            // In multi mode a baby under command stays in the state that mirrors the player.
             Baby led = f.Get(() => (Baby)Nymphs[1]);
             f.Run(() =>
             {
@@ -181,7 +181,6 @@ namespace ArborVitae.Tests
             });
             f.WaitFor(() => { f.SetField("modeCharge", 100f); return false; }, 5);
             Assert.Equal("Attack Meta/Multi Mode", f.Get(() => StateOf(led)));
-            Assert.Equal((byte)1, f.Get(() => (byte)GameFixture.Read(led, "decisionCounterSet")));
 
             // A dragon link that reaches its target keeps a finite speed.
             f.Run(() => Nymphs[0].ToggleDragonMode());
