@@ -378,7 +378,6 @@ namespace Tree.Managers
                             {
                                 if (nymphSpeaking >= leafList.Count)
                                 {
-                                    this.listCount = leafList.Count;
                                     location = leafList[listCount - 1].getLocation() * treeScaleFactor;
                                     location.Y *= -1;
                                 }
