@@ -625,8 +625,8 @@ namespace Tree
                         else if (t < 0)
                             t = 0;
 
-                        // State 0 is drawn in flat brown whatever its energy.
-                        if ((int)pos1.State == 0)
+                        // Dead leaves are drawn in flat brown whatever their energy.
+                        if (pos1.State == Tree.List.Tree.states.Dead)
                         {
                             leafColor = brown;
                         }

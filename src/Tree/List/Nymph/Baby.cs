@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Tree.List.Environment;
+using Tree.List.Tree;
 using StateSwitching.StateGraphs;
 
 namespace Tree.List.Nymph {
@@ -706,7 +707,7 @@ namespace Tree.List.Nymph {
                 if(target.Z >= NymphNode.leafList.Count) {
                     target.Z = NymphNode.leafList.Count - 1;
                 }
-                if(target.Z >= 0 && carryingWater && (int)NymphNode.leafList[(int)target.Z].State != 0) {
+                if(target.Z >= 0 && carryingWater && NymphNode.leafList[(int)target.Z].State != states.Dead) {
                     NymphNode.leafList[(int)target.Z].setWater(waterAmount);
                     DropWater();
                 }
@@ -754,7 +755,7 @@ namespace Tree.List.Nymph {
             }
             else {
                 int randomLeafIndex = random.Next(NymphNode.leafList.Count);
-                if ((int)NymphNode.leafList[randomLeafIndex].State != 0) {
+                if (NymphNode.leafList[randomLeafIndex].State != states.Dead) {
                     target.Z = randomLeafIndex;
                     return NymphNode.leafList[randomLeafIndex].getLocation();
                 }
@@ -790,7 +791,7 @@ namespace Tree.List.Nymph {
                                         ) 
                         < temp 
                         && 
-                        (int)NymphNode.leafList[i].State != 0 && carryingWater) {
+                        NymphNode.leafList[i].State != states.Dead && carryingWater) {
                         NymphNode.leafList[i].setWater(waterAmount);
                         DropWater();
                     }
