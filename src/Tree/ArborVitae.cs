@@ -297,7 +297,7 @@ namespace Tree
             gameTimeTracker = 0;
             goalScore = level * 1000;
             TextBubbleManager.TreeOverride = true;
-            gameModeController.ChangeMode(0);
+            gameModeController.ChangeMode((byte)GameMode.running);
 
             for (int i = 0; i < flashingCounter.Length; i++)
             {
@@ -366,20 +366,20 @@ namespace Tree
             {
                 if (!gameModeController.TitleScreen)
                 {
-                    if (gameModeController.CurrentMode != 2 && gameModeController.CurrentMode != 6)
+                    if (gameModeController.CurrentMode != (byte)GameMode.mainMenu && gameModeController.CurrentMode != (byte)GameMode.inputHighScore)
                     {
-                        if(gameModeController.CurrentMode == 0)
+                        if(gameModeController.CurrentMode == (byte)GameMode.running)
                         {
                             gameModeController.CaptureScreenShot();
                             gameModeController.UpdateGame = false;
                         }
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         mainMenu.ReturnOption = true;
                         mainMenu.SetMenuOption(1);
                     }
                 }
                 else if (gameModeController.TitleScreen)
-                    gameModeController.ChangeMode(8);
+                    gameModeController.ChangeMode((byte)GameMode.titleScreen);
             }
             #endregion
 
@@ -397,9 +397,9 @@ namespace Tree
                 // leafList while enumerating it would throw.
                 foreach (Tree.List.Tree.LeafNode leaf in leafList)
                 {
-                    if (environment.Weather == 0)
+                    if (environment.Weather == (byte)WeatherState.stormy)
                         leaf.setWater(0.0003f);
-                    else if (environment.Weather == 1)
+                    else if (environment.Weather == (byte)WeatherState.rainy)
                         leaf.setWater(0.0008f);
 
                     leaf.Update(gameTime);
@@ -436,17 +436,17 @@ namespace Tree
                         if (!Guide.IsTrialMode)
                         {
                             // close to highscore screen
-                            gameModeController.ChangeMode(6);
+                            gameModeController.ChangeMode((byte)GameMode.inputHighScore);
                         }
                         else
                         {
-                            gameModeController.ChangeMode(12);
+                            gameModeController.ChangeMode((byte)GameMode.demoReturn);
                         }
                     }
                     else
                     {
                         // end
-                        gameModeController.ChangeMode(3);
+                        gameModeController.ChangeMode((byte)GameMode.gameOver);
                     }
                 }
                 tree.Update(sapEnergy);
@@ -646,7 +646,7 @@ namespace Tree
                 #endregion
 
                 #region Draws Rain
-                if(environment.Weather < 2)
+                if(environment.Weather < (byte)WeatherState.cloudy)
                 {
                     origin.X = environment.rain.Image.Width / 2;
                     origin.Y = environment.rain.Image.Height / 2;
@@ -1196,13 +1196,13 @@ namespace Tree
             {
                 if (Guide.IsTrialMode)
                 {
-                    gameModeController.ChangeMode(12);
+                    gameModeController.ChangeMode((byte)GameMode.demoReturn);
                     mainMenu.SetMenuOption(0);
                     mainMenu.ReturnOption = false;
                 }
                 else
                 {
-                    gameModeController.ChangeMode(9);
+                    gameModeController.ChangeMode((byte)GameMode.victory);
                     // Locks the A button for a few frames so the press that is held through the
                     // win does not skip the victory screen at once.
                     controllerHistories[0] = 5;
@@ -1223,7 +1223,7 @@ namespace Tree
             {
                 mainMenu.SetMenuOption(1);
                 mainMenu.ReturnOption = true;
-                gameModeController.ChangeMode(2);
+                gameModeController.ChangeMode((byte)GameMode.mainMenu);
             }
 
             {
@@ -1284,7 +1284,7 @@ namespace Tree
                                 {
                                     try
                                     {
-                                        gameModeController.ChangeMode(11);
+                                        gameModeController.ChangeMode((byte)GameMode.demoExit);
                                         mainMenu.SetMenuOption(0);
                                         mainMenu.ReturnOption = false;
                                     }
@@ -1352,7 +1352,7 @@ namespace Tree
                 {
                     if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 1;
                     }
                 }
@@ -1362,7 +1362,7 @@ namespace Tree
                 {
                     if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 1;
                     }
                 }
@@ -1374,7 +1374,7 @@ namespace Tree
                     // all inputs.
                     if (Guide.IsTrialMode)
                     {
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         for (int i = 0; i < controllerHistories.Length; i++)
                         {
                             controllerHistories[i] = 1;
@@ -1457,7 +1457,7 @@ namespace Tree
                             {
                                 highScoreTable.SubmitScore(totalOxygen + oxygenScore, TypingManager.String);
                                 TypingManager.ClearString();
-                                gameModeController.ChangeMode(5);
+                                gameModeController.ChangeMode((byte)GameMode.displayHighScore);
                                 mainMenu.ReturnOption = false;
                                 controllerHistories[1] = 1;
                             }
@@ -1487,7 +1487,7 @@ namespace Tree
                         // The high-score table is built on leaving the title screen; DrawCredits
                         // and name entry use it after that.
                         InstatiateHighScoreTable();
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 2;
                     }
                 }
@@ -1500,7 +1500,7 @@ namespace Tree
                         if (playerController.ControllerItem((int)PlayerControllerAbstracter.defController.aButton) == 1)
                         {
                             playerController.ControllerItem((int)PlayerControllerAbstracter.defController.backButton, 0);
-                            gameModeController.ChangeMode(0);
+                            gameModeController.ChangeMode((byte)GameMode.running);
                             controllerHistories[0] = 2;
                             // Only level and time are reset by NewGame from here; level goes up by
                             // one and totalOxygen carries over.
@@ -1515,7 +1515,7 @@ namespace Tree
                     #region Game Continue Controls
                     if (gameModeController.GamePaused && playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 1;
                     }
                     #endregion
@@ -1534,7 +1534,7 @@ namespace Tree
 
                                 mainMenu.SetMenuOption(0);
                                 mainMenu.ReturnOption = false;
-                                gameModeController.ChangeMode(2);
+                                gameModeController.ChangeMode((byte)GameMode.mainMenu);
                             }
                             catch
                             {
@@ -1557,7 +1557,7 @@ namespace Tree
                             }
                             else
                             {
-                                gameModeController.ChangeMode(2);
+                                gameModeController.ChangeMode((byte)GameMode.mainMenu);
                             }
                         }
                     }
@@ -1579,7 +1579,7 @@ namespace Tree
                             mainMenu.SetMenuOption(1);
                             mainMenu.ReturnOption = true;
                         }
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
                     }
                     #endregion                
                     // to exit the game over screen easily
@@ -1589,7 +1589,7 @@ namespace Tree
                         controllerHistories[0] = 1;
                         mainMenu.SetMenuOption(0);
                         mainMenu.ReturnOption = false;
-                        gameModeController.ChangeMode(2);
+                        gameModeController.ChangeMode((byte)GameMode.mainMenu);
 
                     }
                     #endregion
@@ -1860,7 +1860,7 @@ namespace Tree
             Guide.EndShowMessageBox(result);
             mainMenu.SetMenuOption(0);
             mainMenu.ReturnOption = false;
-            gameModeController.ChangeMode(2);
+            gameModeController.ChangeMode((byte)GameMode.mainMenu);
         }
         #endregion
 

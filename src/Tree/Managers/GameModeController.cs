@@ -25,7 +25,7 @@ namespace Tree.Managers {
             this.playerController = playerController;
             // Starts on the title screen, mode 8. This runs before Initialize, so graphics is
             // still null at this point.
-            ChangeMode(8);        
+            ChangeMode((byte)GameMode.titleScreen);        
         }
         public void Initialize(GraphicsDeviceManager graphics, ContentManager content) {
             this.graphics = graphics;
@@ -51,7 +51,7 @@ namespace Tree.Managers {
         public void ChangeMode(byte newMode) {
             CurrentMode = newMode;
             switch (newMode) {
-                case 0:
+                case (byte)GameMode.running:
                     ClearAll();
                     readControls = true;
                     updatePlayer = true;
@@ -62,13 +62,13 @@ namespace Tree.Managers {
                     playerController.DeActivateAllPlayers(); 
                     playerController.ActivatePlayer(playerController.LastActiveController);
                     break;
-                case 1:
+                case (byte)GameMode.paused:
                     ClearAll();
                     
                     gamePaused = true; 
                     drawMenuBackdrop = true; ToggleSoundOn();
                     break;
-                case 2:
+                case (byte)GameMode.mainMenu:
                     // The screenshot is taken only when leaving active play, because it must be
                     // captured before ClearAll resets updateGame.
                     if (updateGame == true) {
@@ -82,7 +82,7 @@ namespace Tree.Managers {
                     // Menus accept input from all pads again.
                     playerController.ActivateAllPlayers(); 
                     break;
-                case 3:
+                case (byte)GameMode.gameOver:
                     // gameEnded makes this mode one-shot. Repeated calls do not retake the
                     // screenshot until some other mode has cleared the flag.
                     if (!gameEnded) {
@@ -97,7 +97,7 @@ namespace Tree.Managers {
                         ToggleSoundOn();
                     }
                     break;
-                case 4:
+                case (byte)GameMode.testMode:
                     ClearAll();
                     readControls = true;
                     updatePlayer = true;
@@ -105,50 +105,50 @@ namespace Tree.Managers {
                     drawGame = true;
                     testMode = true;
                     break;
-                case 5:
+                case (byte)GameMode.displayHighScore:
                     ClearAll();
                     drawHighscore = true;
                     updateHighScore = true;
                     drawMenuBackdrop = true;
                     readControls = true; ToggleSoundOn();
                     break;
-                case 6:
+                case (byte)GameMode.inputHighScore:
                     ClearAll();
                     drawMenuBackdrop = true;
                     readControls = true;
                     typeInput = true;
                     CaptureScreenShot();
                     break;
-                case 7:
+                case (byte)GameMode.optionsMode:
                     ClearAll();
                     optionsMenu = true;
                     readControls = true; ToggleSoundOn();
                     break;
-                case 8:
+                case (byte)GameMode.titleScreen:
                     ClearAll();
                     titleScreen = true; ToggleSoundOn();
 
                     playerController.ActivateAllPlayers();
                     break;
-                case 9:
+                case (byte)GameMode.victory:
                     ClearAll();
                     drawVictoryScreen = true;
                     drawMenuBackdrop = true;
                     CaptureScreenShot();
                     break;
-                case 10:
+                case (byte)GameMode.credits:
                     ClearAll();
                     drawCreditScreen = true;
                     drawMenuBackdrop = true; ToggleSoundOn();
                     break;
-                case 11:
+                case (byte)GameMode.demoExit:
                     ClearAll();
                     gameDemo = true;
                     drawMenuBackdrop = true; ToggleSoundOn();
                     // Modes 11 and 12 share the demo flags and differ only in the Exiting flag.
                     exiting = true;
                     break;
-                case 12:
+                case (byte)GameMode.demoReturn:
                     ClearAll();
                     gameDemo = true;
                     drawMenuBackdrop = true; ToggleSoundOn();

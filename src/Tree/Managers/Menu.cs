@@ -130,7 +130,7 @@ namespace Tree.Managers {
 						return;
 					}
 					if (optionsMenu.MenuResult == 3) {
-						gameModeController.ChangeMode(10);
+						gameModeController.ChangeMode((byte)GameMode.credits);
 						return;
 					}
 					optionsMenu.SelectItem();
@@ -140,14 +140,14 @@ namespace Tree.Managers {
 						break;
 					case 1:
 						if (toggleReturnOption) {
-							gameModeController.ChangeMode(0);
+							gameModeController.ChangeMode((byte)GameMode.running);
 						}
 						return;
 					case 2:
-						gameModeController.ChangeMode(5);
+						gameModeController.ChangeMode((byte)GameMode.displayHighScore);
 						return;
 					case 3:
-						gameModeController.ChangeMode(1);
+						gameModeController.ChangeMode((byte)GameMode.paused);
 						return;
 					case 4:
 						this.optionsMenuEngaged = true;

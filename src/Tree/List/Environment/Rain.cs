@@ -27,10 +27,10 @@ namespace Tree.List.Environment {
         /// </summary>
         public void Update(byte weather) {
             switch (weather) {
-                case 0:
+                case (byte)WeatherState.stormy:
                     fallPosition-=40; rainLevel = 1;
                     break;
-                case 1:
+                case (byte)WeatherState.rainy:
                     fallPosition-=40; rainLevel = 0;
                     break;
                 default:
