@@ -1712,7 +1712,7 @@ namespace Tree
                                 rad = (float)Math.Atan(rad);
                                 if (playerController.ControllerItem((int)PlayerControllerAbstracter.defController.rightStickX) < 0)
                                 {
-                                    rad += 3.14159274f;
+                                    rad += MathHelper.Pi;
                                 }
 
                                 nymphList[0].SetFireAngle(rad);

@@ -23,8 +23,8 @@ namespace Tree.Managers
         /// Index 0 is the best score; insertion shifts lower entries down, so the order must stay
         /// descending.
         /// </summary>
-        double[] score = new double[10];
-        string[] name = new string[10];
+        double[] score = new double[numberOfScores];
+        string[] name = new string[numberOfScores];
         Texture2D tableBackground;
         Texture2D belroriaURL;
         Vector2 tableScale = new Vector2(.35f, .35f);
@@ -177,7 +177,7 @@ namespace Tree.Managers
         {
             // Shifts entries down from the bottom up so each value is copied before it is
             // overwritten; the old tenth entry is lost.
-            for (int i = 9; i > index; i--)
+            for (int i = numberOfScores - 1; i > index; i--)
             {
                 score[i] = score[i - 1];
                 name[i] = name[i - 1];
@@ -194,7 +194,7 @@ namespace Tree.Managers
         void InitializeHighScoreTable()
         {
             // Defaults already sorted highest first so the insertion logic works on a fresh table.
-            score = new double[10] { 10000, 9500, 9000, 8500, 8000, 7500, 7000, 6500, 6000, 333 };
+            score = new double[numberOfScores] { 10000, 9500, 9000, 8500, 8000, 7500, 7000, 6500, 6000, 333 };
             name = new String[numberOfScores]
             { "Cheesy Ace",
             "Dr Sample Napalm",

@@ -67,7 +67,7 @@ namespace Tree.List.Enemy
             angle = (float)Math.Atan((yTarget - loc.Y) / (xTarget - loc.X));
             if (xTarget - loc.X < 0)
                 angle += 3.14159f;
-                state = 1;
+                state = STATE_MOVETO;
         }
 
 

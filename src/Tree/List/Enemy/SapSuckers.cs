@@ -82,7 +82,7 @@ namespace Tree.List.Enemy
                 this.soundBank = soundBank;
 
                 this.state = STATE_WANDER;
-                this.enemyType = 1;
+                this.enemyType = (byte)enemyTypes.SapSucker;
                 this.speed = 10;
                 this.random = new Random();
                 this.loc.X = xLoc;
@@ -112,7 +112,7 @@ namespace Tree.List.Enemy
                 this.soundBank = soundBank;
 
                 this.state = STATE_WANDER;
-                this.enemyType = 1;
+                this.enemyType = (byte)enemyTypes.SapSucker;
                 this.speed = 10;
                 this.random = new Random();
                 this.loc.X = xLoc;
