@@ -193,21 +193,21 @@ namespace Tree
             Enemies.leafList = leafList;
             Enemies.SetTreeScale(yAmplitudeAdjust);
 
-            Vector2 screenText = new Vector2(graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
+            Vector2 screenSize = new Vector2(graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
 
-            particle_Trail = new BugGuts(this, content, screenText);
+            particle_Trail = new BugGuts(this, content, screenSize);
             particle_Trail.DrawOrder = 500;
             particle_Trail.Initialize();
 
-            waterParticles = new WaterSplash(this, content, screenText);
+            waterParticles = new WaterSplash(this, content, screenSize);
             waterParticles.DrawOrder = 500;
             waterParticles.Initialize();
 
-            bioEnergyParticles = new BioEnergy(this, content, screenText);
+            bioEnergyParticles = new BioEnergy(this, content, screenSize);
             bioEnergyParticles.DrawOrder = 500;
             bioEnergyParticles.Initialize();
 
-            pollutionFizzleParticles = new PollutionFizzle(this, content, screenText);
+            pollutionFizzleParticles = new PollutionFizzle(this, content, screenSize);
             pollutionFizzleParticles.DrawOrder = 500;
             pollutionFizzleParticles.Initialize();
 
@@ -593,9 +593,9 @@ namespace Tree
                 scaledDrawDistance.X = 500 * resolutionScale.X;
                 scaledDrawDistance.Y = 500 * resolutionScale.Y;
 
-                foreach (Tree.List.Tree.LeafNode pos1 in leafList)
+                foreach (Tree.List.Tree.LeafNode leaf in leafList)
                 {
-                    pos = pos1.getLocation() * yAmplitudeAdjust;
+                    pos = leaf.getLocation() * yAmplitudeAdjust;
 
                     // the next line inverts the y coord
                     pos.Y *= -1;
@@ -604,11 +604,11 @@ namespace Tree
                     pos.X += halfScreenWidth;
                     pos.Y += halfScreenHeight;
 
-                    float angle;
+                    float leafSize;
                     // Leaf size grows with radius then falls off: 1000r/(1+r²). With r = 0.01 this
                     // gives about 10, and it peaks at r = 1 (500). In practice radii are small, so
                     // the size is roughly proportional to radius.
-                    angle = (float)(1000 * pos1.getRadius() / (1 + pos1.getRadius() * pos1.getRadius()));
+                    leafSize = 1000 * leaf.getRadius() / (1 + leaf.getRadius() * leaf.getRadius());
                     // Rough culling test with a margin of 500 pixels scaled by resolution. pos is
                     // already in screen pixels, so only leaves far off the screen are skipped.
                     if (pos.X - scaledDrawDistance.X < halfScreenWidth && pos.X + scaledDrawDistance.X > -halfScreenWidth &&
@@ -619,14 +619,14 @@ namespace Tree
 
                         // Energy is mapped onto 0..100 for the tint. An energy of 0.01 gives t =
                         // 50, and anything from 0.02 upward is clamped to 100.
-                        t = (int)(pos1.getEnergy() * 5000);
+                        t = (int)(leaf.getEnergy() * 5000);
                         if (t > 100)
                             t = 100;
                         else if (t < 0)
                             t = 0;
 
                         // Dead leaves are drawn in flat brown whatever their energy.
-                        if (pos1.State == Tree.List.Tree.states.Dead)
+                        if (leaf.State == Tree.List.Tree.states.Dead)
                         {
                             leafColor = brown;
                         }
@@ -638,8 +638,8 @@ namespace Tree
                             leafColor = new Color((byte)(137 - t * 1), (byte)(t + 67), (byte)(t * 0.67f));
                         }
 
-                        spriteBatch.Draw(leafSprite[pos1.Picture], pos, null, leafColor,
-                            pos1.getRotation(), origin, angle * screenScale * 0.4f, SpriteEffects.None, 0f);
+                        spriteBatch.Draw(leafSprite[leaf.Picture], pos, null, leafColor,
+                            leaf.getRotation(), origin, leafSize * screenScale * 0.4f, SpriteEffects.None, 0f);
                     }
                 }
                 #endregion Draws Leaves
@@ -708,12 +708,11 @@ namespace Tree
                     nymphList[lp].Draw();
 
                 #region Draws Oxygen
-                Color hudColor1 = hudColor;
                 TextWriter.DrawTextRightJustified("#OXYGEN " + ((int)oxygenScore).ToString() + "#",
-                        new Vector2(760 * resolutionScale.X, 30 * resolutionScale.Y), 0.35f * resolutionScale, hudColor1);
+                        new Vector2(760 * resolutionScale.X, 30 * resolutionScale.Y), 0.35f * resolutionScale, hudColor);
 
                 TextWriter.DrawText("$ENEMIES " + Enemies.EnemiesKilled.ToString() + "$",
-                        new Vector2(40 * resolutionScale.X, 30 * resolutionScale.Y), 0.35f * resolutionScale, hudColor1);
+                        new Vector2(40 * resolutionScale.X, 30 * resolutionScale.Y), 0.35f * resolutionScale, hudColor);
                 #endregion
 
                 # region Draws Level and HighScore
@@ -721,7 +720,7 @@ namespace Tree
                 if (gameTimeTracker < 4000)
                 {
                     TextWriter.DrawCenteredText("Level " + level + " Make " + goalScore + " oxygen",
-                        new Vector2(halfScreenWidth, halfScreenHeight * 0.5f), 0.5f * resolutionScale, hudColor1);
+                        new Vector2(halfScreenWidth, halfScreenHeight * 0.5f), 0.5f * resolutionScale, hudColor);
                 }
                 #endregion
 
@@ -954,16 +953,16 @@ namespace Tree
                     // world size. Its origin is the bottom centre of the minimap viewport.
                     float treeScale = yAmplitudeAdjust / 10 * M_Map.Height / (-(LevelBorders.worldMinY + 1500) / 10);
                     
-                    foreach (Tree.List.Tree.LeafNode pos1 in leafList)
+                    foreach (Tree.List.Tree.LeafNode leaf in leafList)
                     {
-                        pos = pos1.getLocation() * treeScale;
+                        pos = leaf.getLocation() * treeScale;
 
                         // the next line inverts the y coord
                         pos.Y = -(pos.Y);
                         pos += origin;
 
                         spriteBatch.Draw(pixel, pos, null, Color.Green,
-                            0, pixOrigin, pos1.getRadius() * 800 + 4, SpriteEffects.None, 1);
+                            0, pixOrigin, leaf.getRadius() * 800 + 4, SpriteEffects.None, 1);
                     }
 
                     // Shared divisor for enemy and player dots. Positions are
@@ -1035,17 +1034,17 @@ namespace Tree
 
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-                    Rectangle pos1 = new Rectangle();
-                    pos1.Width = screenWidth;
-                    pos1.Height = screenHeight;
+                    Rectangle destination = new Rectangle();
+                    destination.Width = screenWidth;
+                    destination.Height = screenHeight;
 
                     if (gameModeController.MenuBackdrop != null)
                     {
                         menuBackdrop = gameModeController.MenuBackdrop;
                     }
 
-                    spriteBatch.Draw(menuBackdrop, pos1, Color.White);
-                    spriteBatch.Draw(menuFader, pos1, new Color(0, 0, 0, (int)menuDarkness));
+                    spriteBatch.Draw(menuBackdrop, destination, Color.White);
+                    spriteBatch.Draw(menuFader, destination, new Color(0, 0, 0, (int)menuDarkness));
 
                     spriteBatch.End();
                 }
@@ -1131,11 +1130,11 @@ namespace Tree
 
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-                    Rectangle pos1 = new Rectangle();
-                    pos1.Width = screenWidth;
-                    pos1.Height = screenHeight;
+                    Rectangle destination = new Rectangle();
+                    destination.Width = screenWidth;
+                    destination.Height = screenHeight;
 
-                    spriteBatch.Draw(instructionScreen, pos1, Color.White);
+                    spriteBatch.Draw(instructionScreen, destination, Color.White);
 
                     if (alpha > 0.6 || alpha < 0.2)
                         iter = -iter;
@@ -1151,9 +1150,9 @@ namespace Tree
                     graphics.GraphicsDevice.Viewport = defaultViewport;
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-                    Rectangle pos1 = new Rectangle();
-                    pos1.Width = screenWidth;
-                    pos1.Height = screenHeight;
+                    Rectangle destination = new Rectangle();
+                    destination.Width = screenWidth;
+                    destination.Height = screenHeight;
 
                     if (alpha > 0.6 || alpha < 0.2)
                         iter = -iter;
@@ -1175,12 +1174,12 @@ namespace Tree
                     spriteBatch.Draw(pressAToPurchase, new Vector2(screenWidth * 0.695f, screenHeight * 0.93f), null,
                         new Color(new Vector4(1, 1, 1, alpha)), 0, new Vector2(pressAToPurchase.Width / 2, pressAToPurchase.Height / 2), 0.5f * resolutionScale, SpriteEffects.None, 0);
 
-                    pos1.Width = (int)(screenWidth * 0.8f);
-                    pos1.Height = (int)(screenHeight * 0.8f);
-                    pos1.X = (int)(screenWidth * 0.1f);
-                    pos1.Y = (int)(screenHeight * 0.1f);
+                    destination.Width = (int)(screenWidth * 0.8f);
+                    destination.Height = (int)(screenHeight * 0.8f);
+                    destination.X = (int)(screenWidth * 0.1f);
+                    destination.Y = (int)(screenHeight * 0.1f);
 
-                    spriteBatch.Draw(demoScreen, pos1, Color.White);
+                    spriteBatch.Draw(demoScreen, destination, Color.White);
 
                     spriteBatch.End();
                 }

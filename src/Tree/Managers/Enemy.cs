@@ -42,7 +42,7 @@ namespace Tree.Managers
         /// Subtracted from every spawn Y so new enemies start this far beyond the world's minimum Y
         /// edge.
         /// </summary>
-        private const int initialStateCounterSeting = 1000;
+        private const int spawnDistance = 1000;
         /// <summary>
         /// Counts spawn phases from 0 to 4; reaching 5 wraps it to 0 and raises the challenge.
         /// </summary>
@@ -250,8 +250,6 @@ namespace Tree.Managers
             //once the phase time has passed
             if (milliseconds > phaseSetPoint)
             {
-                int tc = 0;
-                int pc = 0; 
                 milliseconds = 0;
                 //add to state counter (how many freinds we got)
                 state++;
@@ -266,19 +264,16 @@ namespace Tree.Managers
                     //increment wood pecker spawn counter
                     woodpeckerCounter++;
                 }
-                tc = (int)challengeLevel;
-                pc = (int)challengeLevel;
-
                 // Compares against the unrounded incrementer, so at 2.25 the loop runs until 3
                 // clouds exist; each spawn raises pollutionCount so it ends.
                 while(pollutionCount < challengeIncrementer)
                 {
-                    CreateNewPolution(pc);
+                    CreateNewPolution((int)challengeLevel);
                 }
                 //depending on shes threat level and shess supplies
                 while (sapsuckerCount < (((challengeLevel*challengeLevel)/2 + state) ))
                 {
-                    CreateNewSapSucker(tc);
+                    CreateNewSapSucker((int)challengeLevel);
                 }
 
                 //depending on shes threat level and shess supplies
@@ -298,7 +293,7 @@ namespace Tree.Managers
             Vector2 target = FindTarget();
 
             //target an outside vector
-            SapSuckers temp = new SapSuckers((random.Next(2) * 4 * LevelBorders.worldMaxX) - (LevelBorders.worldMaxX * 2), (random.Next(10) * LevelBorders.worldMinY / 10) - initialStateCounterSeting,level,soundBank);
+            SapSuckers temp = new SapSuckers((random.Next(2) * 4 * LevelBorders.worldMaxX) - (LevelBorders.worldMaxX * 2), (random.Next(10) * LevelBorders.worldMinY / 10) - spawnDistance,level,soundBank);
             //load targets path and traits
             temp.NextTarget(target);
             //give node referance to leaves
@@ -339,7 +334,7 @@ namespace Tree.Managers
             Vector2 target = FindTarget();
 
             //target an outside vector
-            Polution temp = new Polution((random.Next(2) * 4 * LevelBorders.worldMaxX) - (LevelBorders.worldMaxX * 2), (random.Next(10) * LevelBorders.worldMinY / 10) - initialStateCounterSeting,level);
+            Polution temp = new Polution((random.Next(2) * 4 * LevelBorders.worldMaxX) - (LevelBorders.worldMaxX * 2), (random.Next(10) * LevelBorders.worldMinY / 10) - spawnDistance,level);
             // Gives the instance the manager's polution arrays, which may differ from the static
             // ones Polution.Initialize loaded.
             temp.LoadImages(polutionSprite, polutionCollisionData);
@@ -362,7 +357,7 @@ namespace Tree.Managers
             Vector2 target = FindTarget();
 
             //target an outside vector
-            WoodPecker temp = new WoodPecker((random.Next(2) * 4 * LevelBorders.worldMaxX) - (LevelBorders.worldMaxX * 2), (random.Next(10) * LevelBorders.worldMinY / 10) - initialStateCounterSeting,level);
+            WoodPecker temp = new WoodPecker((random.Next(2) * 4 * LevelBorders.worldMaxX) - (LevelBorders.worldMaxX * 2), (random.Next(10) * LevelBorders.worldMinY / 10) - spawnDistance,level);
             temp.LoadImages(woodPeckerSprite, woodPeckerCollisionData);
             //give node referance to leaves
             temp.leafList = leafList;

@@ -237,18 +237,18 @@ namespace Tree.Managers {
                     // buffer and not just a split-screen region.
                     graphics.GraphicsDevice.Viewport = defaultViewport;
                     if (screenShot != null) screenShot.Dispose();
-                    Texture2D listTexture2d = new Texture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Bgr32);
+                    Texture2D capture = new Texture2D(graphics.GraphicsDevice, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Bgr32);
 
                     // The texture is requested as Bgr32, so this condition only holds if the
                     // device picked a different format. Otherwise screenShot stays null and the
                     // alternate backdrop is used.
-                    if (listTexture2d.Format == SurfaceFormat.Rgba1010102) {
-                        uint[] data = new uint[listTexture2d.Width * listTexture2d.Height];
+                    if (capture.Format == SurfaceFormat.Rgba1010102) {
+                        uint[] data = new uint[capture.Width * capture.Height];
                         graphics.GraphicsDevice.GetBackBufferData(data);
-                        listTexture2d.SetData(data);
-                        screenShot = listTexture2d;
+                        capture.SetData(data);
+                        screenShot = capture;
                     } else {
-                        listTexture2d.Dispose();
+                        capture.Dispose();
                         screenShot = null;
                     }
 

@@ -380,7 +380,7 @@ namespace Tree.Managers
         {
             ///<reference annotation="#06_301">
             Rectangle drawRect = new Rectangle();
-            int XSpace = 0;
+            int row = 0;
             Vector2 menuScaleAdjust;
             Color drawColor;
             // Advances the bounce phase once per draw, so the pulse speed depends on frame rate.
@@ -408,7 +408,7 @@ namespace Tree.Managers
                 drawRect.X = (int)((menuLocation.X - 300) *
                     LevelBorders.resolutionScale.X);
                 // Subtracting half the image height centres each item vertically on its row.
-                drawRect.Y = (int)((menuLocation.Y + XSpace * menuSpacing - 
+                drawRect.Y = (int)((menuLocation.Y + row * menuSpacing - 
                     menuImages[loop].Height * menuScaleAdjust.Y / 2.0F)
                     * LevelBorders.resolutionScale.Y);
                 drawRect.Width = (int)((menuImages[loop].Width *
@@ -421,7 +421,7 @@ namespace Tree.Managers
                 if (loop < 3)
                 {
                     drawRect.X = (int)(625 * LevelBorders.resolutionScale.X);
-                    drawRect.Y = (int)((menuLocation.Y + XSpace * menuSpacing -
+                    drawRect.Y = (int)((menuLocation.Y + row * menuSpacing -
                             menuImages[loop].Height * menuScale.Y / 2.0F)
                             * LevelBorders.resolutionScale.Y);
                     drawRect.Width = (int)((levelBar.Width * menuScale.X) *
@@ -445,7 +445,7 @@ namespace Tree.Managers
                             (byte)Red, (byte)0));
                     }
                 }
-                XSpace++;
+                row++;
             }
         }
     }

@@ -776,20 +776,20 @@ namespace Tree.List.Nymph {
                 for (int i = 0; i < NymphNode.leafList.Count; i++) {
                     // The reach radius is 1000r / (1 + r^2), clamped to 1..10, then times 75, so
                     // it spans 75 to 750 units. Example: r = 2 gives 400, clamped to 10, so 750.
-                    float temp = (1000 * NymphNode.leafList[i].getRadius()) / (1 + NymphNode.leafList[i].getRadius() * NymphNode.leafList[i].getRadius());
-                    if (temp > 10) { //not too large
-                        temp = 10;
+                    float range = (1000 * NymphNode.leafList[i].getRadius()) / (1 + NymphNode.leafList[i].getRadius() * NymphNode.leafList[i].getRadius());
+                    if (range > 10) { //not too large
+                        range = 10;
                     }
-                    else if (temp < 1) { //not too small
-                        temp = 1;
+                    else if (range < 1) { //not too small
+                        range = 1;
                     }
-                    temp = temp * 75;
+                    range = range * 75;
 
                     if (Vector2.Distance(this.loc,
                                          new Vector2(NymphNode.leafList[i].getLocation().X,
                                                      -NymphNode.leafList[i].getLocation().Y)*NymphNode.treeScaleFactor
                                         ) 
-                        < temp 
+                        < range 
                         && 
                         NymphNode.leafList[i].State != states.Dead && carryingWater) {
                         NymphNode.leafList[i].setWater(waterAmount);
