@@ -1016,7 +1016,7 @@ namespace Tree
                 TextWriter.DrawCenteredText("VITAE", new Vector2(halfScreenWidth, 250*resolutionScale.Y), 1.3f * resolutionScale, new Color(190, 245, 255));
 
                 spriteBatch.Draw(pressAToStart, new Vector2(screenWidth * 0.5f, screenHeight * 0.9f), null,
-                    new Color(new Vector4(1, 1, 1, alpha)), 0, new Vector2((float)(pressAToStart.Width / 2), (float)(pressAToStart.Height/2)), 0.5f * resolutionScale, SpriteEffects.None, 0);
+                    new Color(new Vector4(1, 1, 1, alpha)), 0, new Vector2(pressAToStart.Width / 2, pressAToStart.Height/2), 0.5f * resolutionScale, SpriteEffects.None, 0);
 
                 Enemies.Draw();
 
@@ -1059,10 +1059,10 @@ namespace Tree
                         new Vector2(halfScreenWidth, halfScreenHeight - halfScreenHeight * 0.15f), 0.4f * resolutionScale, hudColor);
                     if (level > 1)
                         TextWriter.DrawCenteredText("and saved " + level + " trees",
-                            new Vector2(halfScreenWidth, (float)halfScreenHeight), 0.4f * resolutionScale, hudColor);
+                            new Vector2(halfScreenWidth, halfScreenHeight), 0.4f * resolutionScale, hudColor);
                     else
                         TextWriter.DrawCenteredText("and saved " + level + " tree",
-                            new Vector2(halfScreenWidth, (float)halfScreenHeight), 0.4f * resolutionScale, hudColor);
+                            new Vector2(halfScreenWidth, halfScreenHeight), 0.4f * resolutionScale, hudColor);
 
                     if (alpha > 0.6 || alpha < 0.2)
                         iter = -iter;
@@ -1227,7 +1227,7 @@ namespace Tree
 
             {
                 #region Detects Start Button and Ignores it
-                if (playerController.ControllerItem((int)playerController.startButton) == 1)
+                if (playerController.ControllerItem(playerController.startButton) == 1)
                 {
                     // start button, doing nothing to stop your crazy controllers
                     controllerHistories[0] = controllerHistories[0];
@@ -1251,7 +1251,7 @@ namespace Tree
                     #region A button
                     // After any A press in the menu, all locks are set to 2 (about 29 frames below
                     // 0.1), so the same press does not also act on the next screen.
-                    if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
+                    if (playerController.ControllerItem(playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
                         switch (mainMenu.MenuResult)
                         {
@@ -1297,7 +1297,7 @@ namespace Tree
                                 break;
                         }
                         // assist lockers
-                        playerController.ControllerItem((int)playerController.aButton, 0);
+                        playerController.ControllerItem(playerController.aButton, 0);
                         for (int i = 0; i < controllerHistories.Length; i++)
                         {
                             controllerHistories[i] = 2;
@@ -1311,33 +1311,33 @@ namespace Tree
                     if (controllerHistories[0] < 0.3f)
                     {
                         // dPad up
-                        if (playerController.ControllerItem((int)playerController.dPadUp) == 1 ||
-                            playerController.ControllerItem((int)playerController.rightStickY) > 0.5 ||
-                            playerController.ControllerItem((int)playerController.leftStickY) > 0.5)
+                        if (playerController.ControllerItem(playerController.dPadUp) == 1 ||
+                            playerController.ControllerItem(playerController.rightStickY) > 0.5 ||
+                            playerController.ControllerItem(playerController.leftStickY) > 0.5)
                         {
                             mainMenu.ScrollUp();
                             controllerHistories[0] = 1;
                         }
                         // dPad down
-                        if (playerController.ControllerItem((int)playerController.dPadDown) == 1 ||
-                            playerController.ControllerItem((int)playerController.rightStickY) < -0.5 ||
-                            playerController.ControllerItem((int)playerController.leftStickY) < -0.5)
+                        if (playerController.ControllerItem(playerController.dPadDown) == 1 ||
+                            playerController.ControllerItem(playerController.rightStickY) < -0.5 ||
+                            playerController.ControllerItem(playerController.leftStickY) < -0.5)
                         {
                             mainMenu.ScrollDown();
                             controllerHistories[0] = 1;
                         }
                         // dPad left
-                        if (playerController.ControllerItem((int)playerController.dPadLeft) == 1 ||
-                            playerController.ControllerItem((int)playerController.rightStickX) < -0.5 ||
-                            playerController.ControllerItem((int)playerController.leftStickX) < -0.5)
+                        if (playerController.ControllerItem(playerController.dPadLeft) == 1 ||
+                            playerController.ControllerItem(playerController.rightStickX) < -0.5 ||
+                            playerController.ControllerItem(playerController.leftStickX) < -0.5)
                         {
                             mainMenu.ScrollLeft();
                             controllerHistories[0] = 0.5f;
                         }
                         // dPad right
-                        if (playerController.ControllerItem((int)playerController.dPadRight) == 1 ||
-                            playerController.ControllerItem((int)playerController.rightStickX) > 0.5 ||
-                            playerController.ControllerItem((int)playerController.leftStickX) > 0.5)
+                        if (playerController.ControllerItem(playerController.dPadRight) == 1 ||
+                            playerController.ControllerItem(playerController.rightStickX) > 0.5 ||
+                            playerController.ControllerItem(playerController.leftStickX) > 0.5)
                         {
                             mainMenu.ScrollRight();
                             controllerHistories[0] = 0.5f;
@@ -1349,7 +1349,7 @@ namespace Tree
                 #region HighScores Control
                 else if (gameModeController.UpdateHighScore)
                 {
-                    if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
+                    if (playerController.ControllerItem(playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
                         gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 1;
@@ -1359,7 +1359,7 @@ namespace Tree
                 #region Credits Control
                 else if (gameModeController.DrawCredits)
                 {
-                    if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
+                    if (playerController.ControllerItem(playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
                         gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 1;
@@ -1381,8 +1381,8 @@ namespace Tree
                     }
 
                     #region Directional Navigation
-                    if (playerController.ControllerItem((int)playerController.dPadDown) == 1 ||
-                            playerController.ControllerItem((int)playerController.leftStickY) < -0.3f)
+                    if (playerController.ControllerItem(playerController.dPadDown) == 1 ||
+                            playerController.ControllerItem(playerController.leftStickY) < -0.3f)
                     {
                         if (controllerHistories[1] < 0.3f)
                         {
@@ -1391,49 +1391,49 @@ namespace Tree
 
                             // Holding the stick far over sets a lower lock so the cursor repeats
                             // faster.
-                            if (playerController.ControllerItem((int)playerController.leftStickY) < -0.7f)
+                            if (playerController.ControllerItem(playerController.leftStickY) < -0.7f)
                             {
                                 controllerHistories[1] = 0.7f;
                             }
                         }
                     }
-                    if (playerController.ControllerItem((int)playerController.dPadUp) == 1 ||
-                            playerController.ControllerItem((int)playerController.leftStickY) > 0.3f)
+                    if (playerController.ControllerItem(playerController.dPadUp) == 1 ||
+                            playerController.ControllerItem(playerController.leftStickY) > 0.3f)
                     {
                         if (controllerHistories[1] < 0.3f)
                         {
                             TypingManager.MoveCursorUp();
                             controllerHistories[1] = 1;
 
-                            if (playerController.ControllerItem((int)playerController.leftStickY) > 0.7f)
+                            if (playerController.ControllerItem(playerController.leftStickY) > 0.7f)
                             {
                                 controllerHistories[1] = 0.7f;
                             }
                         }
                     }
-                    if (playerController.ControllerItem((int)playerController.dPadRight) == 1 ||
-                            playerController.ControllerItem((int)playerController.leftStickX) > 0.3f)
+                    if (playerController.ControllerItem(playerController.dPadRight) == 1 ||
+                            playerController.ControllerItem(playerController.leftStickX) > 0.3f)
                     {
                         if (controllerHistories[1] < 0.3f)
                         {
                             TypingManager.MoveCursorRight();
                             controllerHistories[1] = 1;
 
-                            if (playerController.ControllerItem((int)playerController.leftStickX) > 0.7f)
+                            if (playerController.ControllerItem(playerController.leftStickX) > 0.7f)
                             {
                                 controllerHistories[1] = 0.5f;
                             }
                         }
                     }
-                    if (playerController.ControllerItem((int)playerController.dPadLeft) == 1 ||
-                            playerController.ControllerItem((int)playerController.leftStickX) < -0.3f)
+                    if (playerController.ControllerItem(playerController.dPadLeft) == 1 ||
+                            playerController.ControllerItem(playerController.leftStickX) < -0.3f)
                     {
                         if (controllerHistories[1] < 0.3f)
                         {
                             TypingManager.MoveCursorLeft();
                             controllerHistories[1] = 1;
 
-                            if (playerController.ControllerItem((int)playerController.leftStickX) < -0.7f)
+                            if (playerController.ControllerItem(playerController.leftStickX) < -0.7f)
                             {
                                 controllerHistories[1] = 0.5f;
                             }
@@ -1442,9 +1442,9 @@ namespace Tree
                     #endregion
 
                     #region Select Character
-                    if (playerController.ControllerItem((int)playerController.rightTrigger) > 0.5f ||
-                        playerController.ControllerItem((int)playerController.leftTrigger) > 0.5f ||
-                        playerController.ControllerItem((int)playerController.aButton) == 1)
+                    if (playerController.ControllerItem(playerController.rightTrigger) > 0.5f ||
+                        playerController.ControllerItem(playerController.leftTrigger) > 0.5f ||
+                        playerController.ControllerItem(playerController.aButton) == 1)
                     {
                         if (controllerHistories[0] < 0.1)
                         {
@@ -1465,8 +1465,8 @@ namespace Tree
                     #endregion
 
                     #region Delete Character
-                    if (playerController.ControllerItem((int)playerController.leftShoulder) == 1 ||
-                        playerController.ControllerItem((int)playerController.rightShoulder) == 1)
+                    if (playerController.ControllerItem(playerController.leftShoulder) == 1 ||
+                        playerController.ControllerItem(playerController.rightShoulder) == 1)
                     {
                         if (controllerHistories[2] < 0.3f)
                         {
@@ -1480,8 +1480,8 @@ namespace Tree
                 #region Title Screen
                 else if (gameModeController.TitleScreen)
                 {
-                    if (playerController.ControllerItem((int)playerController.aButton) == 1 ||
-                            playerController.ControllerItem((int)playerController.startButton) == 1)
+                    if (playerController.ControllerItem(playerController.aButton) == 1 ||
+                            playerController.ControllerItem(playerController.startButton) == 1)
                     {
                         // The high-score table is built on leaving the title screen; DrawCredits
                         // and name entry use it after that.
@@ -1512,7 +1512,7 @@ namespace Tree
                 else
                 {
                     #region Game Continue Controls
-                    if (gameModeController.GamePaused && playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
+                    if (gameModeController.GamePaused && playerController.ControllerItem(playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
                         gameModeController.ChangeMode((byte)GameMode.mainMenu);
                         controllerHistories[0] = 1;
@@ -1521,7 +1521,7 @@ namespace Tree
                     #region Game Demo
                     if (gameModeController.GameDemo)
                     {
-                        if (playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
+                        if (playerController.ControllerItem(playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                         {
                             controllerHistories[0] = 1;
                             try
@@ -1547,7 +1547,7 @@ namespace Tree
                                     NoLoginPurchaseDone, null);
                             }
                         }
-                        if (playerController.ControllerItem((int)playerController.bButton) == 1 && controllerHistories[0] < 0.1)
+                        if (playerController.ControllerItem(playerController.bButton) == 1 && controllerHistories[0] < 0.1)
                         {
                             controllerHistories[1] = 1;
                             if (gameModeController.Exiting)
@@ -1583,7 +1583,7 @@ namespace Tree
                     #endregion                
                     // to exit the game over screen easily
                     #region Gameover Main Menu Return
-                    if (gameModeController.GameOver && playerController.ControllerItem((int)playerController.aButton) == 1 && controllerHistories[0] < 0.1)
+                    if (gameModeController.GameOver && playerController.ControllerItem(playerController.aButton) == 1 && controllerHistories[0] < 0.1)
                     {
                         controllerHistories[0] = 1;
                         mainMenu.SetMenuOption(0);

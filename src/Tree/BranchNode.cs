@@ -25,7 +25,7 @@ namespace Tree
                 {
                     // Energy is a cost that grows with both radius and distance, recomputed each
                     // frame.
-                    energy = -(float)(getRadius() * getDistance() * 300f);
+                    energy = -(getRadius() * getDistance() * 300f);
                 }
 
                 public override Vector2 UpdateLocation(float growth, Vector2 increase, Vector2 parentLocation)

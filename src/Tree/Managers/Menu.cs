@@ -118,7 +118,7 @@ namespace Tree.Managers {
 		}
 		public int MenuResult {
 			get {
-				return (int)this.itemSelected;
+				return this.itemSelected;
 			}
 		}
 		public void SelectItem() {
@@ -195,7 +195,7 @@ namespace Tree.Managers {
 			return false;
 		}
 		public void DrawMenu(GameTime gameTime) {
-			timer += (float) gameTime.ElapsedGameTime.Milliseconds;
+			timer += gameTime.ElapsedGameTime.Milliseconds;
 			if (optionsMenuEngaged) {
 				optionsMenu.DrawMenu();
 			} else {
@@ -217,10 +217,10 @@ namespace Tree.Managers {
 						scale = menuScale;
 					}
 					if (i != 1 || toggleReturnOption) {
-						destinationRectangle.X = (int)((this.menuLocation.X - (float) this.menuImages[i].Width * scale.X / 2f)* LevelBorders.resolutionScale.X);
-						destinationRectangle.Y = (int)((this.menuLocation.Y + (float) (positionFilter * this.menuSpacing) - (float) this.menuImages[i].Height * scale.Y / 2f)* LevelBorders.resolutionScale.Y);
-						destinationRectangle.Width = (int) ((float) this.menuImages[i].Width * scale.X * LevelBorders.resolutionScale.X);
-						destinationRectangle.Height = (int) ((float) this.menuImages[i].Height * scale.Y* LevelBorders.resolutionScale.Y);
+						destinationRectangle.X = (int)((this.menuLocation.X - this.menuImages[i].Width * scale.X / 2f)* LevelBorders.resolutionScale.X);
+						destinationRectangle.Y = (int)((this.menuLocation.Y + positionFilter * this.menuSpacing - this.menuImages[i].Height * scale.Y / 2f)* LevelBorders.resolutionScale.Y);
+						destinationRectangle.Width = (int) (this.menuImages[i].Width * scale.X * LevelBorders.resolutionScale.X);
+						destinationRectangle.Height = (int) (this.menuImages[i].Height * scale.Y* LevelBorders.resolutionScale.Y);
 						spriteBatch.Draw(this.menuImages[i], destinationRectangle, color);
 						positionFilter++;
 					}

@@ -350,7 +350,7 @@ namespace Tree.Managers
                 if(keyState.IsKeyDown(Keys.LeftShift)
                    || keyState.IsKeyDown(Keys.RightShift))
                 {
-                    controllerItem[leftShoulder] = (byte)1;
+                    controllerItem[leftShoulder] = 1;
                 }
                 else
                 {

@@ -131,14 +131,14 @@ namespace Tree.List.Enemy
                         location.Y < screenHeight + occlusionBuffer &&
                         location.Y > -occlusionBuffer)
                     {
-                        viewRectangle.Width = images[(int)imageSequence[(int)animationFrame]].Width;
-                        viewRectangle.Height = images[(int)imageSequence[(int)animationFrame]].Height;
+                        viewRectangle.Width = images[imageSequence[(int)animationFrame]].Width;
+                        viewRectangle.Height = images[imageSequence[(int)animationFrame]].Height;
 
                         //converts to world coord center for proper center rotation
-                        spriteCenter.X = (int)(viewRectangle.Width / 2);
-                        spriteCenter.Y = (int)(viewRectangle.Height / 2);
+                        spriteCenter.X = viewRectangle.Width / 2;
+                        spriteCenter.Y = viewRectangle.Height / 2;
 
-                        spriteBatch.Draw(images[(int)imageSequence[(int)animationFrame]], location, viewRectangle,
+                        spriteBatch.Draw(images[imageSequence[(int)animationFrame]], location, viewRectangle,
                             Color.White, 0, spriteCenter, Scale() * LevelBorders.screenScale, SpriteEffects.None, 1);
                     }
                 }
@@ -163,7 +163,7 @@ namespace Tree.List.Enemy
             //get times
             elapsedTime = gameTime.ElapsedGameTime.Milliseconds;
             //set animation
-            animationFrame += (float)(elapsedTime / 20);
+            animationFrame += elapsedTime / 20;
             //reset noobishly if out of frame range
             if (animationFrame >= imageSequence.Length)
             {
@@ -186,7 +186,7 @@ namespace Tree.List.Enemy
         /// <param name="newState"></param>
         private void ChangeState(byte newState)
         {
-            state = (byte)newState;
+            state = newState;
             switch (state)
             {
                 case (byte)stateMachine.Attack: imageSequence = Polution.attackingImageSequence; break;
@@ -220,7 +220,7 @@ namespace Tree.List.Enemy
             //looses pulling them down taking damage
             if (targetNode < leafList.Count && leafList.Count>0)
             {
-                leafList[targetNode].DamageNode((int)((10 * challengeLevel)));
+                leafList[targetNode].DamageNode(10 * challengeLevel);
             }
             // The cloud's world position is divided by 15000 times the resolution scale and Y
             // flipped to place the particle effect.

@@ -216,14 +216,14 @@ namespace Tree.List.Enemy
             float timePass = gameTime.ElapsedGameTime.Milliseconds;
 
             // Movement is scaled to a 20 ms frame: 20 ms gives 1.0, and 16 ms gives 0.8.
-            timeFactor = (float)timePass * 50 / 1000;
+            timeFactor = timePass * 50 / 1000;
 
             // Frames shorter than 20 ms advance the animation by a fraction, for example 0.5 at 10
             // ms. Longer frames advance it by exactly one step.
             if (timePass < 20)
             {
-                this.wingAnimationCounter += (float)timePass / 20;
-                this.bodyAnimationCounter += (float)timePass / 20;
+                this.wingAnimationCounter += timePass / 20;
+                this.bodyAnimationCounter += timePass / 20;
             }
             else
             {
@@ -411,7 +411,7 @@ namespace Tree.List.Enemy
             if (random.Next(10) == 0)
             {
                 // Converts whole degrees 0 to 359 into radians.
-                this.angle = (float)((double)(random.Next(360) * 3.14159) / 180);
+                this.angle = (float)(random.Next(360) * 3.14159 / 180);
 
                 if (random.Next(3) == 0 && leafList.Count > 0)
                 {
@@ -563,8 +563,8 @@ namespace Tree.List.Enemy
                         spriteCenter.X = viewRectangle.Width / 2;
                         spriteCenter.Y = viewRectangle.Height / 2;
 
-                        wingRectangle.Width = wingImage[(int)this.wingImageSequence[(int)wingAnimationCounter]].Width;
-                        wingRectangle.Height = wingImage[(int)this.wingImageSequence[(int)wingAnimationCounter]].Height;
+                        wingRectangle.Width = wingImage[this.wingImageSequence[(int)wingAnimationCounter]].Width;
+                        wingRectangle.Height = wingImage[this.wingImageSequence[(int)wingAnimationCounter]].Height;
                         // The 160 pixel shift in the origin places the wings away from the body
                         // centre before scaling.
                         wingCenter.X = wingRectangle.Width / 2 + 160;
@@ -573,9 +573,9 @@ namespace Tree.List.Enemy
                         // Body, shine and wings share position, rotation and scale, so they stay
                         // aligned as the beetle turns. The shine is drawn untinted over the
                         // coloured shell.
-                        spriteBatch.Draw(bodyImage[(int)bodyImageSequence[(int)bodyAnimationCounter]], location, viewRectangle, shellColor, fly.Z, spriteCenter, scale * LevelBorders.screenScale, SpriteEffects.None, 1);
-                        spriteBatch.Draw(shineImage[(int)bodyImageSequence[(int)bodyAnimationCounter]], location, viewRectangle, Color.White, fly.Z, spriteCenter, scale * LevelBorders.screenScale, SpriteEffects.None, 1);
-                        spriteBatch.Draw(wingImage[(int)this.wingImageSequence[(int)wingAnimationCounter]], location, wingRectangle, Color.White, fly.Z, wingCenter, scale * LevelBorders.screenScale, SpriteEffects.None, 1);
+                        spriteBatch.Draw(bodyImage[bodyImageSequence[(int)bodyAnimationCounter]], location, viewRectangle, shellColor, fly.Z, spriteCenter, scale * LevelBorders.screenScale, SpriteEffects.None, 1);
+                        spriteBatch.Draw(shineImage[bodyImageSequence[(int)bodyAnimationCounter]], location, viewRectangle, Color.White, fly.Z, spriteCenter, scale * LevelBorders.screenScale, SpriteEffects.None, 1);
+                        spriteBatch.Draw(wingImage[this.wingImageSequence[(int)wingAnimationCounter]], location, wingRectangle, Color.White, fly.Z, wingCenter, scale * LevelBorders.screenScale, SpriteEffects.None, 1);
                     }
                 }
             }

@@ -135,7 +135,7 @@ namespace Tree.List.Nymph {
         private void FindCommandFlockSize() {
             // One sixth of the flock is under command, with a floor of 5. Example: 42 creatures
             // give 7, and 12 give 2, raised to 5.
-            commandFlockSize = ((int)(NymphNode.nymphList.Count/6));
+            commandFlockSize = NymphNode.nymphList.Count/6;
             if(commandFlockSize <= 5) {
                 commandFlockSize = 5;
             }

@@ -164,11 +164,11 @@ namespace Tree.List.Nymph{
                   // The drop is drawn first at layer 1 so it sits behind the sprite.
                   spriteBatch.Draw(waterDropImage,
                  location, waterViewRectangle, Color.Aquamarine,
-                 (float)angle, waterSpriteCenter, screenScale * Scale() * 8, SpriteEffects.None, 1.0f);
+                 angle, waterSpriteCenter, screenScale * Scale() * 8, SpriteEffects.None, 1.0f);
             }
             spriteBatch.Draw(CurrentImage,
                  location, viewRectangle, Color.Orange,
-                 (float)angle, spriteCenter, Scale() * screenScale, SpriteEffects.None, 1);
+                 angle, spriteCenter, Scale() * screenScale, SpriteEffects.None, 1);
          }
       }
 
@@ -249,7 +249,7 @@ namespace Tree.List.Nymph{
       /// </summary>
       public float Angle()
       {
-         return (float)angle;
+         return angle;
       }
 
       /// <summary>
@@ -288,8 +288,8 @@ namespace Tree.List.Nymph{
             momentum.Y = 0;
          }
          // Movement is scaled by elapsed time so speed does not depend on frame rate.
-         loc.X += momentum.X * speed * ((float)updateTime * speedConstant);
-         loc.Y += momentum.Y * speed * ((float)updateTime * speedConstant);
+         loc.X += momentum.X * speed * (updateTime * speedConstant);
+         loc.Y += momentum.Y * speed * (updateTime * speedConstant);
          CheckBounds();
       }
 
@@ -307,9 +307,9 @@ namespace Tree.List.Nymph{
             // The counter must be lowered elsewhere before the next shot is allowed.
             shootCounter += 5;
             if(this == nymphList[0]) //if it's the player's sprite, it's unhealthy to shoot friends
-               return new PixieDust(loc.X, loc.Y, (float)fireAngle, momentum.X, momentum.Y, true);
+               return new PixieDust(loc.X, loc.Y, fireAngle, momentum.X, momentum.Y, true);
             else
-               return new PixieDust(loc.X, loc.Y, (float)fireAngle, momentum.X, momentum.Y, false);
+               return new PixieDust(loc.X, loc.Y, fireAngle, momentum.X, momentum.Y, false);
          }
          else
          {
@@ -332,9 +332,9 @@ namespace Tree.List.Nymph{
          {
             shootCounter += 4;
             if (this == nymphList[0]) //if it's the player's sprite, it's unhealthy to shoot friends
-               return new PixieDust(loc.X, loc.Y, (float)fireAngle, 0, 0, true);
+               return new PixieDust(loc.X, loc.Y, fireAngle, 0, 0, true);
             else
-               return new PixieDust(loc.X, loc.Y, (float)fireAngle, 0, 0, false);
+               return new PixieDust(loc.X, loc.Y, fireAngle, 0, 0, false);
          }
          else
          {
@@ -355,9 +355,9 @@ namespace Tree.List.Nymph{
          {
             shootCounter += 5;
             if (this == nymphList[0]) //if it's the player's sprite, it's unhealthy to shoot friends
-               return new PixieDust(loc.X, loc.Y, (float)fireAngle, momentum.X, momentum.Y, true);
+               return new PixieDust(loc.X, loc.Y, fireAngle, momentum.X, momentum.Y, true);
             else
-               return new PixieDust(loc.X, loc.Y, (float)fireAngle, momentum.X, momentum.Y, false);
+               return new PixieDust(loc.X, loc.Y, fireAngle, momentum.X, momentum.Y, false);
          }
          else
          {

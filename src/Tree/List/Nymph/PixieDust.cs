@@ -152,7 +152,7 @@ namespace Tree.List.Nymph
 
         public float Angle()
         {
-            return (float)angle;
+            return angle;
         }
 
         public float Scale()
@@ -195,7 +195,7 @@ namespace Tree.List.Nymph
                 spriteCenter.X = image[0].Width / 2;
                 spriteCenter.Y = image[0].Height / 2;
                 // The origin is the sprite centre, so rotation turns the sprite about its middle.
-                spriteBatch.Draw(image[0], location, viewRectangle, Color.White, (float)rotateAngle, spriteCenter, LevelBorders.screenScale * Scale(), SpriteEffects.None, 1);
+                spriteBatch.Draw(image[0], location, viewRectangle, Color.White, rotateAngle, spriteCenter, LevelBorders.screenScale * Scale(), SpriteEffects.None, 1);
             }
         }
 
