@@ -461,8 +461,8 @@ namespace Tree
                     {
                         // New helpers appear at the player's position. The player is always
                         // element 0 of nymphList.
-                        Baby rp = new Baby(nymphList[0].Location());
-                        nymphList.Add(rp);
+                        Baby baby = new Baby(nymphList[0].Location());
+                        nymphList.Add(baby);
                     }
                 }
 
@@ -1663,8 +1663,8 @@ namespace Tree
                         #region Add Baby Nymph
                         if (gameModeController.TestMode && playerController.ControllerItem((int)PlayerControllerAbstracter.defController.rightShoulder) == 1)
                         {
-                            Baby rp = new Baby(nymphList[0].Location());
-                            nymphList.Add(rp);
+                            Baby baby = new Baby(nymphList[0].Location());
+                            nymphList.Add(baby);
                         }
                         #endregion
 
