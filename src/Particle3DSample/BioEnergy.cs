@@ -6,12 +6,12 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Particle3DSample
 {
-    /// <summary annotation="#211">
+    /// <summary>
     /// A particle system that draws bursts of bio energy.
     /// </summary>
     class BioEnergy : ParticleSystem
     {
-        /// <summary annotation="#211">
+        /// <summary>
         /// Calls the base constructor to set everything up.
         /// </summary>
         public BioEnergy(Game game,
@@ -21,7 +21,7 @@ namespace Particle3DSample
         {
         }
 
-        /// <summary annotation="#211_77">
+        /// <summary>
         /// Sets the particle system to create bio energy particles
         /// </summary>
         /// <param name="settings">

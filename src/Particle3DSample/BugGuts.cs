@@ -6,12 +6,12 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Particle3DSample
 {
-    /// <summary annotation="#213">
+    /// <summary>
     /// A particle system that draws a splatter of bug guts.
     /// </summary>
     class BugGuts : ParticleSystem
     {
-        /// <summary annotation="#213">
+        /// <summary>
         /// Calls the base constructor to set everything up.
         /// </summary>
         public BugGuts(Game game,
@@ -21,7 +21,7 @@ namespace Particle3DSample
         {
         }
 
-        /// <summary annotation="#213_82">
+        /// <summary>
         /// Sets the particle system to create bug splatter particles
         /// </summary>
         /// <param name="settings">

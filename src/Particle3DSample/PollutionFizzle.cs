@@ -6,12 +6,12 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Particle3DSample
 {
-    /// <summary annotation="#211">
+    /// <summary>
     /// A particle system that draws a fizzle of pollution.
     /// </summary>
     class PollutionFizzle : ParticleSystem
     {
-        /// <summary annotation="#211">
+        /// <summary>
         /// Calls the base constructor to set everything up.
         /// </summary>
         public PollutionFizzle(Game game,
@@ -21,7 +21,7 @@ namespace Particle3DSample
         {
         }
 
-        /// <summary annotation="#211_78">
+        /// <summary>
         /// Sets the particle system to create pollution fizzle particles
         /// </summary>
         /// <param name="settings">

@@ -3,25 +3,25 @@ using System.Linq;
 
 namespace StateSwitching.StateGraphs
 {
-    /// <summary annotation="#12_7">
+    /// <summary>
     /// A single node in a state machine graph, containing all the possible 
     /// transitions from this state, and what to pass along to those other 
     /// nodes
     /// </summary>
     class FSMNode
     {
-        /// <summary annotation="#12_7">
+        /// <summary>
         /// A list of all the nodes that have conditions that can cause
         /// this node to be transitioned to
         /// </summary>
         public List<FSMNode> StateTransitions = new List<FSMNode>();
 
-        /// <summary annotation="#12_8.2">
+        /// <summary>
         /// The name of the node.
         /// </summary>
         public string StateName;
 
-        /// <summary annotation="#12_21">
+        /// <summary>
         /// Passes down the tree to all linked nodes
         /// </summary>
         public virtual void Invoke()
@@ -29,7 +29,7 @@ namespace StateSwitching.StateGraphs
        
         }
 
-        /// <summary annotation="#12_20">
+        /// <summary>
         /// Tests whether two nodes are the same
         /// </summary>
         /// <param name="a">
@@ -52,7 +52,7 @@ namespace StateSwitching.StateGraphs
             return false;
         }
 
-        /// <summary annotation="#12_20">
+        /// <summary>
         /// Tests whether two nodes are different
         /// </summary>
         /// <param name="a">

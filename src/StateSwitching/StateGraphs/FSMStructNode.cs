@@ -1,21 +1,21 @@
-/// <summary annotation="#12_20">
+/// <summary>
 /// General node for constructing state machines
 /// </summary>
 
 
 namespace StateSwitching.StateGraphs
 {
-   /// <summary annotation="#12_7">
+   /// <summary>
    /// A FSMNode that contains live class that contain getters and setters
    /// </summary>
    class FSMStructNode<type>: FSMNode
    {
-      /// <summary annotation="#12_20">
+      /// <summary>
       /// The node's class of the proper generic type
       /// </summary>
       public FSMStructure<type> structure;
 
-      /// <summary annotation="#12_20">
+      /// <summary>
       /// Constructor for the node with a generic class passed down
       /// </summary>
       /// <param name="structure">
@@ -26,7 +26,7 @@ namespace StateSwitching.StateGraphs
           this.structure = structure;
       }
 
-      /// <summary annotation="#12_21">
+      /// <summary>
       /// Calls the generic class's update function
       /// </summary>
       public override void Invoke()

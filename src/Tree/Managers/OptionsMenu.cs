@@ -19,87 +19,87 @@ namespace Tree.Managers
         /// </summary>
         private const int itemsInMenu = 5;
 
-        /// <summary annotation="#06_301">
+        /// <summary>
         /// Whether or not the menu loops from the bottom to the top
         /// </summary>
         private bool wrapAround = true;
 
-        /// <summary annotation="#06_304">
+        /// <summary>
         /// The item currently selected in the menu
         /// </summary>
         private byte itemSelected;
 
-        /// <summary annotation="#06_305">
+        /// <summary>
         /// Total number of items in the menu
         /// </summary>
         private byte numberOfItems;
 
-        /// <summary annotation="#06_306">
+        /// <summary>
         /// Game's colored sprite drawer
         /// </summary>
         SpriteBatch spriteBatch;
 
-        /// <summary annotation="#06_326">
+        /// <summary>
         /// Array of menu item images
         /// </summary>
         Texture2D[] menuImages = new Texture2D[itemsInMenu];
 
-        /// <summary annotation="#06_302">
+        /// <summary>
         /// General scale for menu items
         /// </summary>
         Vector2 menuScale = new Vector2(0.4f, 0.4f);
 
-        /// <summary annotation="#06_325">
+        /// <summary>
         /// Color for non-hilighted text
         /// </summary>
         Color regularColor = new Color(50, 178, 50);
 
-        /// <summary annotation="#06_325">
+        /// <summary>
         /// Color for the selected text
         /// </summary>
         Color selectedColor = new Color(140, 255, 50);
 
-        /// <summary annotation="#06_300">
+        /// <summary>
         /// Starting position for the menu
         /// </summary>
         Vector2 menuLocation = new Vector2(400, 150);
 
-        /// <summary annotation="#06_307">
+        /// <summary>
         /// Space in between menu items
         /// </summary>
         int menuSpacing = 60;
 
-        /// <summary annotation="#06_308">
+        /// <summary>
         /// String containing the names of the menu items
         /// </summary>
         String[] menuOptionTitles = new String[itemsInMenu];
 
-        /// <summary annotation="#06_302">
+        /// <summary>
         /// Float controlling the size of the menu item currently selected
         /// </summary>
         float selectedBounce = 0.0F;
         
-        /// <summary annotation="#06_321">
+        /// <summary>
         /// Image for displaying currently set levels
         /// </summary>
         Texture2D levelBar;
 
-        /// <summary annotation="#06_309">
+        /// <summary>
         /// Current level of the adjustable options
         /// </summary>
         int[] menuItemLevel = new int[itemsInMenu];
 
-        /// <summary annotation="#06_310">
+        /// <summary>
         /// Amount to adjust specific levels based on which ones are changed
         /// </summary>
         int[] menuLevelAdjust = new int[itemsInMenu];
 
-        /// <summary annotation="#06_314">
+        /// <summary>
         /// Game's sound controller
         /// </summary>
         Sound sound;
 
-        /// <summary annotation="#06_300">
+        /// <summary>
         /// Controls initializing the options menu
         /// </summary>
         /// <param name="spriteBatch">
@@ -114,11 +114,8 @@ namespace Tree.Managers
         public void Initialize(SpriteBatch spriteBatch, ContentManager content,
                                Sound sound)
         {
-            ///<reference annotation="#06_306">
             this.spriteBatch = spriteBatch;
-            ///<reference annotation="#06_314">
             this.sound = sound;
-            ///<reference annotation="#06_323">
             menuImages[0] = content.Load<Texture2D>(
                 "Content\\Picture\\gameSprites\\musicVol");
             // The order of these loads fixes each item's index, which ChangeLevel, GetMenuValue
@@ -131,16 +128,13 @@ namespace Tree.Managers
                 "Content\\Picture\\gameSprites\\credits");
             menuImages[4] = content.Load<Texture2D>(
                 "Content\\Picture\\gameSprites\\back");
-            ///<reference annotation="#06_320">
             levelBar = content.Load<Texture2D>(
                 "Content\\Picture\\gameSprites\\percentBar");
-            ///<reference annotation="#06_322">
             menuOptionTitles[0] = "MUSIC VOLUME";
             menuOptionTitles[1] = "SOUND EFFECTS";
             menuOptionTitles[2] = "COMMENTS";
             menuOptionTitles[3] = "CREDITS";
             menuOptionTitles[4] = "RETURN TO MAIN MENU";
-            ///<reference annotation="#06_313">
             menuItemLevel[0] = 80;
             menuItemLevel[1] = 80;
             menuItemLevel[2] = 50;
@@ -157,7 +151,7 @@ namespace Tree.Managers
             numberOfItems = (byte)menuImages.Length;
         }
 
-        /// <summary annotation="#06_314">
+        /// <summary>
         /// Accessor/setter for the menu's sound controller reference
         /// </summary>
         public Sound Sound
@@ -168,7 +162,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_315">
+        /// <summary>
         /// Sets the scale for the items on the menu
         /// </summary>
         public Vector2 MenuScale
@@ -183,7 +177,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_315">
+        /// <summary>
         /// Sets the top left corner location for the menu
         /// </summary>
         public Vector2 MenuLocation
@@ -198,7 +192,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_316">
+        /// <summary>
         /// Scrolls up the menu one position
         /// </summary>
         public void ScrollUp()
@@ -216,7 +210,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_317">
+        /// <summary>
         /// Scrolls down the menu one position
         /// </summary>
         public void ScrollDown()
@@ -231,7 +225,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_318">
+        /// <summary>
         /// Scrolls the selected option's value up a set amount
         /// </summary>
         public void ScrollRight()
@@ -247,7 +241,7 @@ namespace Tree.Managers
             ChangeLevel();
         }
 
-        /// <summary annotation="#06_319">
+        /// <summary>
         /// Scrolls the selected option's value down a set amount
         /// </summary>
         public void ScrollLeft()
@@ -260,7 +254,7 @@ namespace Tree.Managers
             ChangeLevel();
         }
 
-        /// <summary annotation="#06_319">
+        /// <summary>
         /// Changes a specific level based on the currently set level
         /// and which item is selected
         /// </summary>
@@ -269,16 +263,13 @@ namespace Tree.Managers
             switch(itemSelected)
             {
                 case 0:
-                    ///<reference annotation="#06_331">
                     sound.MusicVolume = menuItemLevel[itemSelected] / 100.0F;
                     break;
                 case 1:
-                    ///<reference annotation="#06_332">
                     sound.SoundEffectVolume = 
                         menuItemLevel[itemSelected] / 100.0F;
                     break;
                 case 2:
-                    ///<reference annotation="#06_333">
                     TextBubbleManager.Amount = menuItemLevel[itemSelected];
                     break;
                 default:
@@ -286,7 +277,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_325">
+        /// <summary>
         /// Returns the currently selected menu option
         /// </summary>
         public int MenuResult
@@ -297,7 +288,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_324">
+        /// <summary>
         /// Selects a menu option
         /// </summary>
         public void SelectItem()
@@ -313,14 +304,13 @@ namespace Tree.Managers
                 case 3:
                     break;
                 case 4:
-                    ///<reference annotation="#06_361">
                     break;
                 default:
                     break;
             }
         }
 
-        /// <summary annotation="#06_312">
+        /// <summary>
         /// Sets the menu to a specified option
         /// </summary>
         /// <param name="defaultSelection">
@@ -337,7 +327,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_313">
+        /// <summary>
         /// Returns the setting for the specified index
         /// </summary>
         /// <param name="index">
@@ -354,7 +344,7 @@ namespace Tree.Managers
             return 0;
         }
 
-        /// <summary annotation="#06_313">
+        /// <summary>
         /// Sets a specified menu option to a specified selection
         /// </summary>
         /// <param name="index">
@@ -373,12 +363,11 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#06_330">
+        /// <summary>
         /// Draws the options menu
         /// </summary>
         public void DrawMenu()
         {
-            ///<reference annotation="#06_301">
             Rectangle drawRect = new Rectangle();
             int row = 0;
             Vector2 menuScaleAdjust;
@@ -400,7 +389,6 @@ namespace Tree.Managers
                 else
                 {
                     drawColor = regularColor;
-                    ///<reference annotation="#06_302">
                     menuScaleAdjust = menuScale;
                 }
                 // Positions are given at the base resolution and multiplied by resolutionScale to
@@ -415,7 +403,6 @@ namespace Tree.Managers
                     menuScaleAdjust.X) * LevelBorders.resolutionScale.X);
                 drawRect.Height = (int)((menuImages[loop].Height *
                     menuScaleAdjust.Y) * LevelBorders.resolutionScale.Y);
-                ///<reference annotation="#06_303">
                 spriteBatch.Draw(menuImages[loop], drawRect, drawColor);
                 // Only the three adjustable items (music, effects, comments) get a level bar.
                 if (loop < 3)

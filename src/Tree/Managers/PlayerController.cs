@@ -12,24 +12,24 @@ using Microsoft.Xna.Framework.Media;
 
 namespace Tree.Managers
 {
-    /// <summary annotation="#420">
+    /// <summary>
     /// This class is used to store the state of the player's controller.
     /// Currently it stores basic inputs.
     /// </summary>
     public class PlayerController
     {
-        /// <summary annotation="#420">
+        /// <summary>
         /// A flag indicating whether or not the player should use the mouse.
         ///</summary>
         public static bool useMouse = true;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// A variable relating to the sensitivity of the mouse, allowing it to
         /// be easily changed.
         ///</summary>
         public static float mouseSensitivity = .5f;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Exposes the mouse sensitivity for external use.
         /// </summary>
         public static float MouseSensitivity
@@ -44,158 +44,158 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Sets the lower frequency vibration of the controller.
         /// </summary>
         public float vibrationLowFreq;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Sets the higher frequency vibration of the controller.
         /// </summary>
         public float vibrationHighFreq;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the left trigger is pressed.
         /// </summary>
         public byte leftTrigger;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the right trigger is pressed.
         /// </summary>
         public byte rightTrigger;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the left thumbstick was moved along
         /// the X axis.
         /// </summary>
         public byte leftStickX;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the left thumbstick was moved along
         /// the Y axis.
         /// </summary>
         public byte leftStickY;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the right thumbstick was moved along
         /// the X axis.
         /// </summary>
         public byte rightStickX;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the right thumbstick was moved along
         /// the Y axis.
         /// </summary>
         public byte rightStickY;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the B button has been pressed.
         /// </summary>
         public byte bButton;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the A button has been pressed.
         /// </summary>
         public byte aButton;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the X button has been pressed.
         /// </summary>
         public byte xButton;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the Y button has been pressed.
         /// </summary>
         public byte yButton;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the Back button has been pressed.
         /// </summary>
         public byte backButton;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the Start button has been pressed.
         /// </summary>
         public byte startButton;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the left shoulder button has been 
         /// pressed.
         /// </summary>
         public byte leftShoulder;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the right shoulder button has been 
         /// pressed.
         /// </summary>
         public byte rightShoulder;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the d-pad up button has been pressed.
         /// </summary>
         public byte dPadUp;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the d-pad down button has been 
         /// pressed.
         /// </summary>
         public byte dPadDown;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the d-pad left button has been 
         /// pressed.
         /// </summary>
         public byte dPadLeft;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the d-pad right button has been 
         /// pressed.
         /// </summary>
         public byte dPadRight;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the left thumbstick has been pressed.
         /// </summary>
         public byte leftThumbstickPress;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether the right thumbstick has been pressed.
         /// </summary>
         public byte rightThumbstickPress;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// An array of all of the booleans. written this way so that future
         /// parts of the game can easily use them as a list, but also as
         /// individual entities stored within.
         ///</summary>
         public float[] controllerItem = new float[20];
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// An array of the timers for the button, as opposed to the state of
         /// those buttons.
         ///</summary>
         public float[] controllerTimer = new float[20];
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Variable that detects whether a player has anything plugged in and
         /// should be read from or not. Implimentation is ugly, but effecient
         /// given time constraints.
         ///</summary>
         public bool playerActive = true;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Tracked mouse positions, starting at the center of the screen.
         ///</summary>
         private Vector2[] mouseMomentum = new Vector2[5];
 
         
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// The PlayerIndex for the player controller.
         /// </summary>
         PlayerIndex playerIndex;
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Exposes the PlayerIndex for external use.
         /// </summary>
         public PlayerIndex PlayerIndex
@@ -206,7 +206,7 @@ namespace Tree.Managers
             }
         }
 
-        /// <summary annotation="#420">
+        /// <summary>
         /// Initializes the PlayerController and sets the PlayerIndex. Also
         /// initializes object booleans for accessing within the array of
         /// booleans.
@@ -256,7 +256,7 @@ namespace Tree.Managers
                     LevelBorders.halfScreenHeight);
         }
 
-        /// <summary annotation="">
+        /// <summary>
         /// Controls each individual button pressed and sets that
         /// equal to its property in the controller state.
         /// </summary>
