@@ -743,7 +743,7 @@ namespace Tree
 
                     // The recorded trigger sequence is compared against a fixed code. A match
                     // fills the charge and sets LevelBorders.cheated.
-                    if (LevelBorders.ReadONB(8) == "11111112")
+                    if (LevelBorders.ReadTriggerSequence(8) == "11111112")
                     {
                         modeCharge = maxModeCharge;
                         LevelBorders.cheated = true;
@@ -1261,7 +1261,7 @@ namespace Tree
                                 // is also cleared.
                                 level = 0;
                                 totalOxygen = 0;
-                                LevelBorders.ClearONB();
+                                LevelBorders.ClearTriggerSequence();
                                 NewGame();
                                 break;
                             case 1:
@@ -1738,7 +1738,7 @@ namespace Tree
                         }
 
                         if (z != 0)
-                            LevelBorders.AddONB((char)(z + 48));
+                            LevelBorders.AddToTriggerSequence((char)(z + 48));
                         #endregion
 
                         #region Firing type definitions

@@ -611,7 +611,7 @@ namespace ArborVitae.Tests
             foreach (char trigger in "12121112")
                 f.Press(trigger == '1' ? "lefttrigger" : "righttrigger", after: 20);
             Assert.True(LevelBorders.InfiniteBullets);
-            f.Run(() => LevelBorders.ClearONB());
+            f.Run(() => LevelBorders.ClearTriggerSequence());
         }
 
         [Fact]

@@ -67,18 +67,18 @@ namespace ArborVitae.Tests
         [Fact]
         public void CheatLogMatchesOnlyTheNewestEightPresses()
         {
-            LevelBorders.ClearONB();
-            Assert.Equal("NULL", LevelBorders.ReadONB(8));
-            foreach (char c in "2212121112") LevelBorders.AddONB(c);
-            Assert.Equal("12121112", LevelBorders.ReadONB(8));
+            LevelBorders.ClearTriggerSequence();
+            Assert.Equal("NULL", LevelBorders.ReadTriggerSequence(8));
+            foreach (char c in "2212121112") LevelBorders.AddToTriggerSequence(c);
+            Assert.Equal("12121112", LevelBorders.ReadTriggerSequence(8));
             Assert.True(LevelBorders.InfiniteBullets);
             Assert.True(LevelBorders.cheated);
-            foreach (char c in "21212221") LevelBorders.AddONB(c);
+            foreach (char c in "21212221") LevelBorders.AddToTriggerSequence(c);
             Assert.False(LevelBorders.InfiniteBullets);
             Assert.True(LevelBorders.cheated);
-            for (int i = 0; i < 40; i++) LevelBorders.AddONB('3');
-            Assert.Equal("33333333", LevelBorders.ReadONB(8));
-            LevelBorders.ClearONB();
+            for (int i = 0; i < 40; i++) LevelBorders.AddToTriggerSequence('3');
+            Assert.Equal("33333333", LevelBorders.ReadTriggerSequence(8));
+            LevelBorders.ClearTriggerSequence();
             Assert.False(LevelBorders.cheated);
 
             LevelBorders.Reset();

@@ -17,7 +17,7 @@ namespace Tree.List.Environment
 
         static bool infiniteBullets = false;
 
-        static string onb = "NULL";
+        static string triggerSequence = "NULL";
 
         public static float screenRatio = 1.7777778f;
 
@@ -82,36 +82,36 @@ namespace Tree.List.Environment
             }
         }
 
-        public static void ClearONB()
+        public static void ClearTriggerSequence()
         {
             infiniteBullets = false;
-            onb = "NULL";
+            triggerSequence = "NULL";
             cheated = false;
         }
 
-        public static void AddONB(char number)
+        public static void AddToTriggerSequence(char number)
         {
-            // onb starts as "NULL", so those four letters lead the buffer until they are trimmed
-            // away.
-            onb = onb + number;
+            // triggerSequence starts as "NULL", so those four letters lead the buffer until they are
+            // trimmed away.
+            triggerSequence = triggerSequence + number;
 
             // One character is added per call, so a single trim keeps the buffer at 32 by dropping
             // the oldest one.
-            if (onb.Length > 32)
+            if (triggerSequence.Length > 32)
             {
-                onb = onb.Substring(1, 32);
+                triggerSequence = triggerSequence.Substring(1, 32);
             }
 
-            if (onb.Length >= 8)
+            if (triggerSequence.Length >= 8)
             {
                 // Only the newest eight characters are matched, so earlier input never blocks a
                 // match. The second sequence clears infiniteBullets but leaves cheated set.
-                if (onb.Substring(onb.Length - 8, 8) == "12121112")
+                if (triggerSequence.Substring(triggerSequence.Length - 8, 8) == "12121112")
                 {
                     infiniteBullets = true;
                     cheated = true;
                 }
-                else if (onb.Substring(onb.Length - 8, 8) == "21212221")
+                else if (triggerSequence.Substring(triggerSequence.Length - 8, 8) == "21212221")
                 {
                     infiniteBullets = false;
                 }
@@ -121,11 +121,11 @@ namespace Tree.List.Environment
         /// <summary>
         /// Returns the newest length characters, or "NULL" when fewer are held.
         /// </summary>
-        public static string ReadONB(int length)
+        public static string ReadTriggerSequence(int length)
         {
-            if (onb.Length >= length)
+            if (triggerSequence.Length >= length)
             {
-                return onb.Substring(onb.Length - length, length);
+                return triggerSequence.Substring(triggerSequence.Length - length, length);
             }
             else
             {
