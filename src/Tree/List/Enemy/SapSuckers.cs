@@ -446,7 +446,7 @@ namespace Tree.List.Enemy
         public override bool CheckCollision(Vector2 location)
         {
             bool hit = false;
-            int k = 0;
+            int deadBugs = 0;
 
             // A cheap first check: only shots within the swarm's range, plus a margin, test each
             // beetle.
@@ -475,13 +475,13 @@ namespace Tree.List.Enemy
                     {
                         // Dead beetles are only counted when a shot lands inside the broad range.
                         // The swarm is marked dead only after such a shot finds every beetle dead.
-                        k++;
+                        deadBugs++;
                     }
                 }
             }
 
 
-            if (k == component.Length)
+            if (deadBugs == component.Length)
             {
                 this.state = STATE_DEAD;
             }
